@@ -107,10 +107,10 @@ public class Stick : MonoBehaviour {
 				socks = td.colSocks2;					
 			}
 			else if (specifyColor == 2) {
-				td.CalcAlternativeColor1(ref pants, ref shirt, ref socks);
+				td.CalcAlternativeColor1(out pants, out shirt, out socks);
 			}
 			else if (specifyColor == 3) {
-				td.CalcAlternativeColor2(ref pants, ref shirt, ref socks);
+				td.CalcAlternativeColor2(out pants, out shirt, out socks);
 			}
 			ChangeCharacterColor.SetColor(animatedCharacter, pants, shirt, socks, role == Game.Role.Goal);
 		}

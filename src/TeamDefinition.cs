@@ -109,4 +109,24 @@ public class TeamDefinition : ScriptableObject
         GameEngineSingleton<GameEngineStorage>.Instance.plist.addInt("WatchedVideos_" + this.nameShort, 1);
     }
 
+    /// <summary>
+    /// Third kit: the first shirt with the second pants and socks.
+    /// </summary>
+    public void CalcAlternativeColor1(out Color pants, out Color shirt, out Color socks)
+    {
+        pants = colPants2;
+        shirt = colShirt1;
+        socks = colSocks2;
+    }
+
+    /// <summary>
+    /// Fourth kit: the second shirt with the first pants and socks.
+    /// </summary>
+    public void CalcAlternativeColor2(out Color pants, out Color shirt, out Color socks)
+    {
+        pants = colPants1;
+        shirt = colShirt2;
+        socks = colSocks1;
+    }
+
 }
