@@ -2901,7 +2901,7 @@ public class Game : Photon.MonoBehaviour
                         {
                             ball.accY           *= 1.75f;
                         }
-                        stick[hasBall].doKick();
+                        stick[hasBall].doKick(false);
                     }
                     else
                     {
