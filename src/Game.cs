@@ -1737,7 +1737,7 @@ public class Game : Photon.MonoBehaviour
                 end                             = 0;
                 start                           = 0;
 
-                if (period == 1 || (overtime && period == 2))
+                if (period == 2 || (overtime && period == 3))
                 {
                     GameEngineSingleton<GameEngine>.Instance.location = "HalfTime";
                     Adunion4Unity.Instance.ShowFullScreenAd("19");
@@ -5416,7 +5416,7 @@ public class Game : Photon.MonoBehaviour
                     {
                         hasCtrl[z]              = t;
                         players[z]              = Team.NotSet;
-                        z++;
+                        break;
                     }
                 }
             }

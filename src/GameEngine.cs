@@ -57,7 +57,7 @@ public class GameEngine : GameEngineSingleton<GameEngine>
 		{
 			GameEngineBuildSettings prefab = GameEngineBuildSettings.getPrefab();
 			_buildConfiguration = prefab.GetActiveConfiguration();
-			if(buildConfiguration == null)
+			if(_buildConfiguration == null)
 			{
 				Debug.LogError("GameEngine: Build error. No configuration active or missing. Built with: '" + prefab.activeConfigurationName + "'");
 			}

@@ -761,7 +761,7 @@ public class MenuGameModeSeason : Menu {
             // Teams are matched by short name to find the node whose button needs refreshing.
             if (trans.GetComponent<PanelTeamNode>().teamDefinition.nameShort == selectedTeam.nameShort)
             {
-                trans.GetComponent<PanelTeamNode>().UpdateWatchVideo(false, true);
+                trans.GetComponent<PanelTeamNode>().UpdateWatchVideo(true, false);
                 break;
             }
         }
