@@ -1,0 +1,9 @@
+public enum GameMode
+{
+	Tutorial,
+	QuickGame,
+	Space,
+	Shootout,
+	Season,
+	Skillgame
+}
