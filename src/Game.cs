@@ -78,7 +78,7 @@ public class Game : Photon.MonoBehaviour
     public float dribbel          					    = 0f;
     public float timeBall         					    = 0f;
     public float goalieDelay    					    = 0f;
-    public int chearer                                  = 0;
+    public int chearer                                  = -1;
     public int goalChearType                            = 0;
 
     bool isTutor                                        = false;
