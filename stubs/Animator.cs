@@ -32,16 +32,15 @@ public class Animator : Behaviour {
 	class Run {
 		public Animator owner; public AnimatorStateData state; public float time;
 		public HashSet<string> triggers = new HashSet<string>();
-		public Dictionary<string, int> ints = new Dictionary<string, int>();
-		public Dictionary<string, bool> bools = new Dictionary<string, bool>();
+		public Dictionary<string, object> parameters = new Dictionary<string, object>();
 	}
 	Run run;
 	Run R { get { if (run == null || run.owner != this) run = new Run { owner = this }; return run; } }
 
 	public void SetTrigger(string name) { if (!Go(name)) R.triggers.Add(name); }
 	public void ResetTrigger(string name) { R.triggers.Remove(name); }
-	public void SetInteger(string name, int value) { R.ints[name] = value; }
-	public void SetBool(string name, bool value) { R.bools[name] = value; }
+	public void SetInteger(string name, int value) { R.parameters[name] = value; }
+	public void SetBool(string name, bool value) { R.parameters[name] = value; }
 	public void Play(string stateName, int layer) { Go(stateName); }
 	public void Rebind() { R.state = null; }
 	public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) {
@@ -77,7 +76,7 @@ public class Animator : Behaviour {
 		float t0 = R.time, t1 = t0 + dt;
 		R.time = t1;
 		if (s.loop && s.length > 0) { t0 %= s.length; t1 %= s.length; }
-		foreach (AnimationEvent e in s.events.ToArray())
+		foreach (AnimationEvent e in s.events)
 			if (t1 >= t0 ? e.time >= t0 && e.time < t1 : e.time >= t0 || e.time < t1) gameObject.SendMessage(e.functionName);
 		if (R.state == s && !s.loop && R.time >= s.length && s.exitState != null) {
 			AnimatorStateData x = Find(s.exitState);

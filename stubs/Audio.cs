@@ -1,9 +1,7 @@
 // Stand-in for the Unity engine's audio: silent sources and clips that keep their state.
 namespace UnityEngine {
 
-public class AudioClip : Object {
-	public float length;
-}
+public class AudioClip : Object {}
 
 public class AudioListener : Behaviour {
 	public static float volume = 1f;

@@ -11,7 +11,6 @@ public static class Mathf {
 	public static float Cos(float f) { return (float)Math.Cos(f); }
 	public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 	public static float Min(float a, float b) { return a < b ? a : b; }
-	public static int Min(int a, int b) { return a < b ? a : b; }
 	public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 	public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
 	public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
@@ -29,17 +28,9 @@ public struct Vector2 {
 		float d = (float)Math.Sqrt((a.x * a.x + a.y * a.y) * (b.x * b.x + b.y * b.y));
 		return d < 1e-15f ? 0f : (float)Math.Acos(Mathf.Clamp((a.x * b.x + a.y * b.y) / d, -1f, 1f)) * Mathf.Rad2Deg;
 	}
-	public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 	public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-	public static Vector2 operator *(Vector2 a, float f) { return new Vector2(a.x * f, a.y * f); }
-	public static Vector2 operator /(Vector2 a, float f) { return new Vector2(a.x / f, a.y / f); }
-	public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).magnitude < 1e-5f; }
-	public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
-	public override bool Equals(object o) { return o is Vector2 && this == (Vector2)o; }
-	public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
 	public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 	public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-	public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
 }
 
 public struct Vector3 {
@@ -47,7 +38,6 @@ public struct Vector3 {
 	public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 	public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
 	public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
-	public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 	public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 	public static Vector3 right { get { return new Vector3(1, 0, 0); } }
 	public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
@@ -58,25 +48,21 @@ public struct Vector3 {
 	public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 	public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 	public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-	public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 	public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 	public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 	public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 	public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 	public static Vector3 operator *(Vector3 a, float f) { return new Vector3(a.x * f, a.y * f, a.z * f); }
-	public static Vector3 operator *(float f, Vector3 a) { return a * f; }
 	public static Vector3 operator /(Vector3 a, float f) { return new Vector3(a.x / f, a.y / f, a.z / f); }
 	public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
 	public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 	public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
 	public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
-	public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")"; }
 }
 
 public struct Quaternion {
 	public float x, y, z, w;
 	public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-	public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 	public static Quaternion AngleAxis(float angle, Vector3 axis) {
 		axis.Normalize();
 		float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
@@ -92,13 +78,11 @@ public struct Quaternion {
 			else { ey = Mathf.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y)); ez = Mathf.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z)); }
 			return new Vector3(Deg(ex), Deg(ey), Deg(ez));
 		}
-		set { this = Euler(value); }
 	}
 	static float Deg(float r) { float d = r * Mathf.Rad2Deg % 360f; return d < 0 ? d + 360f : d; }
-	public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 	public static Quaternion LookRotation(Vector3 forward, Vector3 up) {
 		Vector3 f = forward.normalized, r = Vector3.Cross(up, f).normalized;
-		if (f.sqrMagnitude < 1e-10f) return identity;
+		if (f.sqrMagnitude < 1e-10f) return new Quaternion(0, 0, 0, 1);
 		if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Vector3.forward, f).normalized;
 		Vector3 u = Vector3.Cross(f, r);
 		float t = r.x + u.y + f.z, s;
@@ -107,7 +91,6 @@ public struct Quaternion {
 		if (u.y > f.z) { s = (float)Math.Sqrt(1f + u.y - r.x - f.z) * 2f; return new Quaternion((u.x + r.y) / s, s / 4f, (f.y + u.z) / s, (f.x - r.z) / s); }
 		s = (float)Math.Sqrt(1f + f.z - r.x - u.y) * 2f; return new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, s / 4f, (r.y - u.x) / s);
 	}
-	public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 	public static Quaternion Lerp(Quaternion a, Quaternion b, float t) {
 		t = Mathf.Clamp01(t);
 		if (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -160,8 +143,6 @@ public struct Rect {
 public struct Bounds {
 	public Vector3 center, size;
 	public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-	public Vector3 min { get { return center - size * 0.5f; } }
-	public Vector3 max { get { return center + size * 0.5f; } }
 }
 
 public struct Plane {
@@ -184,7 +165,6 @@ public struct Ray {
 
 public struct RaycastHit {
 	public Vector3 point;
-	public float distance;
 }
 
 public static class GeometryUtility {

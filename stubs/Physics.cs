@@ -31,7 +31,7 @@ public class Rigidbody : Component {
 	}
 	Vector3 Change(float x, float y, float z, ForceMode mode) { return new Vector3(x, y, z) / mass * (mode == ForceMode.Force ? Time.fixedDeltaTime : 1f); }
 
-	void Step(float dt) {
+	internal void Step(float dt) {
 		if (useGravity) velocity += Physics.gravity * dt;
 		velocity *= Math.Max(0f, 1f - drag * dt);
 		angularVelocity *= Math.Max(0f, 1f - angularDrag * dt);
@@ -41,19 +41,18 @@ public class Rigidbody : Component {
 		float w = angularVelocity.magnitude;
 		if (w > 0) transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
 	}
-
-	internal static void StepAll(float dt) {
-		foreach (GameObject go in Engine.AllObjects())
-			if (go.activeInHierarchy)
-				foreach (Rigidbody r in go.GetComponents<Rigidbody>())
-					if (!r.isKinematic) r.Step(dt);
-	}
 }
 
 public static class Physics {
 	public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-	internal static void Step(float dt) { Rigidbody.StepAll(dt); }
+	// One fixed step: every non-kinematic body on an active object moves.
+	internal static void Step(float dt) {
+		foreach (GameObject go in Engine.AllObjects())
+			if (go.activeInHierarchy)
+				foreach (Rigidbody r in go.GetComponents<Rigidbody>())
+					if (!r.isKinematic) r.Step(dt);
+	}
 
 	// The only surface is the pitch, the plane y = 0.
 	public static bool Raycast(Ray ray, out RaycastHit hit) {
@@ -61,7 +60,6 @@ public static class Physics {
 		hit = new RaycastHit();
 		if (!new Plane(Vector3.up, Vector3.zero).Raycast(ray, out d)) return false;
 		hit.point = ray.GetPoint(d);
-		hit.distance = d;
 		return true;
 	}
 }

@@ -31,7 +31,7 @@ public class Sprite : Object {
 	public Rect rect;
 	public Vector2 pivot = new Vector2(0.5f, 0.5f);
 	// 100 pixels per unit, as Unity's default.
-	public Bounds bounds { get { Vector3 s = new Vector3(rect.width, rect.height, 0) / 100f; return new Bounds(Vector3.Scale(new Vector3(0.5f - pivot.x, 0.5f - pivot.y, 0), s), s); } }
+	public Bounds bounds { get { Vector3 s = new Vector3(rect.width, rect.height, 0) / 100f; return new Bounds(new Vector3((0.5f - pivot.x) * s.x, (0.5f - pivot.y) * s.y, 0), s); } }
 	public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, pivot = pivot }; }
 }
 

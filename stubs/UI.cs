@@ -10,7 +10,7 @@ public class Canvas : Behaviour {
 	public float scaleFactor = 1f;
 }
 
-public class CanvasGroup : Component {
+public class CanvasGroup : Behaviour {
 	public float alpha = 1f;
 	public bool interactable = true;
 }
@@ -62,12 +62,12 @@ public class Button : Selectable, ISubmitHandler {
 }
 
 public class Slider : Selectable {
-	public float minValue, maxValue = 1f;
+	public float maxValue = 1f;
 	float value_;
 	public UnityEvent<float> onValueChanged = new UnityEvent<float>();
 	public float value {
 		get { return value_; }
-		set { float v = Mathf.Clamp(value, minValue, maxValue); if (v == value_) return; value_ = v; onValueChanged.Invoke(v); }
+		set { float v = Mathf.Clamp(value, 0f, maxValue); if (v == value_) return; value_ = v; onValueChanged.Invoke(v); }
 	}
 }
 
