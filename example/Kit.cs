@@ -57,7 +57,7 @@ static class Kit
 	// An object that is not in the scene, like the engine's own prefab assets.
 	static GameObject Outside(string name, bool ui)
 	{
-		GameObject go = (GameObject)Activator.CreateInstance(typeof(GameObject), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { name, false }, null);
+		GameObject go = Engine.Template(name);
 		go.AddComponent(ui ? typeof(RectTransform) : typeof(Transform));
 		return go;
 	}

@@ -21,6 +21,9 @@ namespace UnityEngine
 
 		public static List<GameObject> AllObjects() { return new List<GameObject>(objects); }
 
+		// An object outside the scene, as a prefab asset is: no life cycle, not found by Find; Instantiate copies it.
+		public static GameObject Template(string name) { return new GameObject(name, false); }
+
 		static List<GameObject> Roots() { return objects.FindAll(g => g.transform.parent == null); }
 
 		// Unloads all but DontDestroyOnLoad objects and builds the scene; Awake/OnEnable run once it is built.
