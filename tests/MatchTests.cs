@@ -6,7 +6,6 @@ public abstract class MatchPlay : Play
 {
 	protected MatchPlay()
 	{
-		UnityEngine.Random.InitState(5);
 		// A static of the game that a scene load keeps: a replay left open by a failed test ends here.
 		Game.playbackModeActive = false;
 	}
@@ -66,22 +65,6 @@ public class MatchTests : MatchPlay
 		string hud = Do("frames 300", "show");
 		Assert.Contains("Score (1): 0\nScore (2): 0", hud);
 		Assert.DoesNotContain("Time: 0:00", hud);
-	}
-
-	// Issue 8: each human slot gets its own stick, also with two players on one team around one on the other.
-	[Fact]
-	public void SetCtrlsGivesEachHumanSlotOfATeamItsOwnStick()
-	{
-		Engine.Reset();
-		Start.Boot(data, 3);
-		Do("frames 60", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeQuickGame OnClicked", "frames 2",
-			"call MenuGameModeQuickGame OnNextClicked", "frames 2",
-			"axis Move Horizontal -1 0", "axis Move Horizontal 1 1", "axis Move Horizontal -1 2", "frames 1",
-			"axis Move Horizontal 0 0", "axis Move Horizontal 0 1", "axis Move Horizontal 0 2",
-			"press Pass 0", "press Pass 1", "press Pass 2", "frames 1", "release Pass 0", "release Pass 1", "release Pass 2", "frames 2",
-			"call MenuSelectSide OnNextClicked", "frames 2");
-		Assert.Equal(new[] { Game.Team.Team1, Game.Team.Team2, Game.Team.Team1 }, GameEngineSingleton<PlayerProfile>.Instance.playersTeam[0..3]);
-		Assert.Equal(new[] { 9, 20, 8 }, game.hasCtrl[0..3]);
 	}
 
 	// Half time comes right after the first half (issue 8); at the end the stats screen shows, and

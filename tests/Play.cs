@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +17,9 @@ public abstract class Play : IDisposable
 	protected Play()
 	{
 		Console.SetOut(log);
-		Engine.Reset();
-		Start.Boot(data);
+		// The game's randomness, seeded as the start leaves it unseeded: each test plays the same match.
+		UnityEngine.Random.InitState(5);
+		Restart();
 	}
 
 	// Runs typed commands; returns what they print. An exception logged by the game fails the test.
@@ -31,11 +33,18 @@ public abstract class Play : IDisposable
 		return output;
 	}
 
-	// The game as started again on the same data folder.
-	protected void Restart()
+	// The game as started again on the same data folder (with that many controllers).
+	protected void Restart(int controllers = 2)
 	{
 		Engine.Reset();
-		Start.Boot(data);
+		ForgetBuildConfiguration();
+		Start.Boot(data, controllers);
+	}
+
+	// A new process reads the build configuration again (GameEngine keeps it in a static).
+	protected static void ForgetBuildConfiguration()
+	{
+		typeof(GameEngine).GetField("_buildConfiguration", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	protected static T Find<T>(string name) where T : Component
