@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The device the game runs on: an Android build, not Amazon, not Android TV.
 /// </summary>

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// Graphics quality chosen in the options, kept in storage (High until chosen).
 /// </summary>

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 // Video recording of the screen through the Everyplay plug-in; the plug-in's start and stop
 // reach the menus through onRecordStarted and onRecordStopped.
 public class GameEngineRecord : GameEngineSingleton<GameEngineRecord>

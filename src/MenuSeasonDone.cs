@@ -1,4 +1,3 @@
-using UnityEngine;
 using UnityEngine.UI;
 
 // Shown after a season's last match ending with rank 1-3; Continue goes on to the stats screen.

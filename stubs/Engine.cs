@@ -37,8 +37,6 @@ namespace UnityEngine
 			foreach (GameObject g in Roots()) RefreshTree(g);
 		}
 
-		public static void RunFrames(int n) { for (int i = 0; i < n; i++) Frame(); }
-
 		public static void Frame()
 		{
 			Time.Begin();

@@ -3,9 +3,9 @@ namespace UnityEngine.EventSystems {
 
 public interface IEventSystemHandler {}
 public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
-public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+public interface IBeginDragHandler : IEventSystemHandler {}
+public interface IDragHandler : IEventSystemHandler {}
+public interface IEndDragHandler : IEventSystemHandler {}
 
 public class BaseEventData {
 	public BaseEventData(EventSystem eventSystem) {}

@@ -9,7 +9,7 @@ namespace UnityEngine.Events {
 public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 
-public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
+public enum UnityEventCallState { Off, RuntimeOnly }
 
 public abstract class UnityEventBase {
 	// Persistent listeners are the ones a scene wires (AddPersistentListener, the editor's job in Unity):

@@ -24,7 +24,6 @@ namespace UnityEngine
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 
 		public static void Destroy(Object o) { if (o != null) Engine.doomed.Add(o); }
 		public static void DestroyImmediate(Object o) { Engine.Kill(o); }

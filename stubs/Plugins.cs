@@ -8,27 +8,23 @@ namespace Photon {
 
 namespace Prime31 {
 	public static class EtceteraAndroid {
-		public static bool reviewAsked, reviewReset;
 		public static void askForReview(int launchesUntilPrompt, int hoursUntilFirstPrompt, int hoursBetweenPrompts, string title, string message, bool isAmazonAppStore) {
-			reviewAsked = true; reviewReset = false;
 			Debug.Log("EtceteraAndroid.askForReview: " + title);
 		}
 		public static void askForReviewNow(string title, string message, bool isAmazonAppStore) {
-			reviewAsked = true; reviewReset = false;
 			Debug.Log("EtceteraAndroid.askForReviewNow: " + title);
 		}
-		public static void resetAskForReview() { reviewReset = true; Debug.Log("EtceteraAndroid.resetAskForReview"); }
+		public static void resetAskForReview() { Debug.Log("EtceteraAndroid.resetAskForReview"); }
 	}
 }
 
 // The ad SDK: every request is logged and no ad is shown.
 public class Adunion4Unity {
 	public static readonly Adunion4Unity Instance = new Adunion4Unity();
-	public bool bannerShown;
 	public void ShowFullScreenAd(string slot) { Debug.Log("Adunion4Unity.ShowFullScreenAd " + slot + ": no ad here"); }
 	public void ShowVideoAd(string slot) { Debug.Log("Adunion4Unity.ShowVideoAd " + slot + ": no ad here"); }
-	public void ShowBanner(string slot) { bannerShown = true; Debug.Log("Adunion4Unity.ShowBanner " + slot + ": no ad here"); }
-	public void CloseBanner() { bannerShown = false; Debug.Log("Adunion4Unity.CloseBanner"); }
+	public void ShowBanner(string slot) { Debug.Log("Adunion4Unity.ShowBanner " + slot + ": no ad here"); }
+	public void CloseBanner() { Debug.Log("Adunion4Unity.CloseBanner"); }
 	public void MoreGame() { Debug.Log("Adunion4Unity.MoreGame: no store here"); }
 }
 
@@ -40,13 +36,12 @@ public class AdVedioCallBack {
 	public void CompleteForTest() { Action c = callback; callback = null; if (c != null) c(); }
 }
 
-// Video recording: keeps the recording state and metadata, records nothing.
+// Video recording: keeps the recording state, records nothing.
 public static class Everyplay {
 	public static event Action RecordingStarted, RecordingStopped;
 	static bool recording, paused;
-	public static System.Collections.Generic.Dictionary<string, object> metadata = new System.Collections.Generic.Dictionary<string, object>();
 
-	public static void SetMetadata(string key, object value) { metadata[key] = value; Debug.Log("Everyplay.SetMetadata " + key + " = " + value); }
+	public static void SetMetadata(string key, object value) { Debug.Log("Everyplay.SetMetadata " + key + " = " + value); }
 	public static bool IsRecordingSupported() { return true; }
 	public static bool IsRecording() { return recording; }
 	public static bool IsPaused() { return paused; }

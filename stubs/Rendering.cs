@@ -65,7 +65,6 @@ public class SpriteRenderer : Renderer {
 }
 
 public class ParticleSystem : Component {
-	public bool isPlaying { get; private set; }
-	public void Play() { isPlaying = true; }
+	public void Play() {}
 }
 }

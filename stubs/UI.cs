@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine {
 
-public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+public enum TextAnchor { MiddleCenter }
 
 public class Canvas : Behaviour {
 	public float scaleFactor = 1f;
@@ -29,8 +29,7 @@ public class Text : Graphic {
 
 public class Image : Graphic {
 	public Sprite sprite;
-	Sprite overrideSprite_;
-	public Sprite overrideSprite { get { return overrideSprite_ == null ? sprite : overrideSprite_; } set { overrideSprite_ = value; } }
+	public Sprite overrideSprite;
 }
 
 public struct Navigation {
