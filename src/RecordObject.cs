@@ -20,7 +20,6 @@ public class RecordObject
 	{
 		public Vector3 position;
 		public Quaternion rotation;
-		public float rotationY;
 		public Vector3 scale;
 		public bool visible;
 		public Color color;
@@ -45,7 +44,6 @@ public class RecordObject
 		State s = new State();
 		s.position = transform.position;
 		s.rotation = transform.rotation;
-		s.rotationY = s.rotation.eulerAngles.y;
 		s.scale = transform.localScale;
 		if (sprite != null)
 		{
@@ -70,7 +68,7 @@ public class RecordObject
 		else if ((flags & RecordFlags.RecordRotationY) != 0)
 		{
 			Vector3 e = transform.rotation.eulerAngles;
-			transform.rotation = Quaternion.Euler(e.x, s.rotationY, e.z);
+			transform.rotation = Quaternion.Euler(e.x, s.rotation.eulerAngles.y, e.z);
 		}
 		if ((flags & (RecordFlags.RecordScale | RecordFlags.RecordTargetPoint)) != 0)
 			transform.localScale = s.scale;

@@ -143,7 +143,7 @@ public class Recorder : MonoBehaviour
 		PlaybackSeek(position + 1);
 		if (playAudio)
 		{
-			foreach (KeyValuePair<AudioClip, float> c in audioClips[Slot(position)])
+			foreach (KeyValuePair<AudioClip, float> c in audioClips[position])
 			{
 				AudioSource source;
 				if (!audioSources.TryGetValue(c.Key, out source))
@@ -165,7 +165,7 @@ public class Recorder : MonoBehaviour
 		delay = 0f;
 		if (position >= size - 1)
 			return true;
-		delay = deltaTimes[Slot(position + 1)];
+		delay = deltaTimes[position + 1];
 		return false;
 	}
 

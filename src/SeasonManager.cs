@@ -73,6 +73,12 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 		return plist.getInt(Slot(season, stage, pos) + "W", 0);
 	}
 
+	// The series of slot pos and its opponent (pos ^ 1) goes on: no side has KoBestof / 2 + 1 wins yet.
+	bool Undecided(SeasonDefinition season, int stage, int pos)
+	{
+		return System.Math.Max(SlotWins(season, stage, pos), SlotWins(season, stage, pos ^ 1)) <= season.KoBestof / 2;
+	}
+
 	// Removes every value of the season (PlayerProfile.ResetSeason); trophies stay.
 	public void ClearSeason(SeasonDefinition season)
 	{
@@ -204,10 +210,9 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 			return null;
 		}
 		int stage = loadSeasonValue(season, StorageKey.SeasonKOStage);
-		int wins = season.KoBestof / 2 + 1;
 		for (int pos = 0; pos < (season.KoTeams >> stage); pos++)
 		{
-			if (SlotTeam(season, stage, pos) == team && SlotWins(season, stage, pos) < wins && SlotWins(season, stage, pos ^ 1) < wins)
+			if (SlotTeam(season, stage, pos) == team && Undecided(season, stage, pos))
 			{
 				home = pos % 2 == 0;
 				return SlotTeam(season, stage, pos ^ 1);
@@ -294,12 +299,11 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 
 		int stage = loadSeasonValue(season, StorageKey.SeasonKOStage);
 		int teams = season.KoTeams >> stage;
-		int wins = season.KoBestof / 2 + 1;
 		bool done = true;
 		for (int pos = 0; pos < teams; pos += 2)
 		{
 			TeamDefinition a = SlotTeam(season, stage, pos), b = SlotTeam(season, stage, pos + 1);
-			if (SlotWins(season, stage, pos) < wins && SlotWins(season, stage, pos + 1) < wins)
+			if (Undecided(season, stage, pos))
 			{
 				int ga = a == me ? score1 : b == me ? score2 : Goals(a, b);
 				int gb = a == me ? score2 : b == me ? score1 : Goals(b, a);
@@ -310,14 +314,14 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 				{
 					plist.addInt(Slot(season, stage, winner) + "W", 1);
 				}
-				done &= SlotWins(season, stage, pos) == wins || SlotWins(season, stage, pos + 1) == wins;
+				done &= !Undecided(season, stage, pos);
 			}
 		}
 		if (done)
 		{
 			for (int pos = 0; pos < teams; pos += 2)
 			{
-				TeamDefinition winner = SlotTeam(season, stage, SlotWins(season, stage, pos) == wins ? pos : pos + 1);
+				TeamDefinition winner = SlotTeam(season, stage, SlotWins(season, stage, pos) > SlotWins(season, stage, pos + 1) ? pos : pos + 1);
 				plist.setInt(Slot(season, stage + 1, pos / 2), winner.no);
 			}
 			SaveSeasonValue(season, StorageKey.SeasonKOStage, stage + 1);
@@ -427,7 +431,11 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 			t.draws = loadSeasonTeamValue(season, t, StorageKey.SeasonDraws);
 			t.rankRelative = loadSeasonTeamValue(season, t, StorageKey.SeasonRankLast) - loadSeasonTeamValue(season, t, StorageKey.SeasonRankCurrent);
 		}
-		list.Sort((a, b) => a == b ? 0 : Rating(season, a) == Rating(season, b) ? a.no - b.no : Rating(season, b).CompareTo(Rating(season, a)));
+		list.Sort((a, b) =>
+		{
+			long ra = Rating(season, a), rb = Rating(season, b);
+			return ra == rb ? a.no - b.no : rb.CompareTo(ra);
+		});
 		return list;
 	}
 
