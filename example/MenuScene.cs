@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 // The "Menu" scene: the menu screens with their buttons and prefabs, and the menus' scenery.
@@ -20,13 +21,27 @@ static class MenuScene
 		options.colorActiveSettingsButton = Color.white;
 		Kit.Add<Background>("Background", null, true);
 		Kit.Add<FPSLimiter>("FPSLimiter");
-		ChangeCharacterColor color = Kit.Add<ChangeCharacterColor>("ChangeCharacterColor", null, true);
-		color.character = Kit.Character("Character", color.transform, 4);
+
+		// Game settings: the labels, Next and Back, and a kit chooser a side, each with its character.
+		MenuGameSettings settings = Kit.Menu<MenuGameSettings>("MenuGameSettings");
+		settings.changeCharacterColors = new ChangeCharacterColor[2];
+		for (int i = 0; i < 2; i++)
+		{
+			ChangeCharacterColor color = Kit.Add<ChangeCharacterColor>(i == 0 ? "ChangeCharacterColorLeft" : "ChangeCharacterColorRight", settings.transform, true);
+			color.teamColorIndex = i;
+			color.character = Kit.Character("Character", color.transform, 4);
+			settings.changeCharacterColors[i] = color;
+		}
+		Kit.Button("buttonSettingsNext", settings.transform).onClick.AddPersistentListener(settings.OnNextClicked);
+		Kit.Button("buttonSettingsBack", settings.transform).onClick.AddPersistentListener(settings.OnBackClicked);
 
 		manager.startMenu = main;
 		main.backToMenus = new Menu[] { quick, party, season, mode };
 		quick.menuGameModeSelect = season.menuGameModeSelect = party.menuGameModeSelect = mode;
-		quick.menuGameSettings = season.menuGameSettings = side;
+		quick.menuGameSettings = season.menuGameSettings = settings;
+		OptionsButton(mode, mode.OnOptionsClicked, manager, options);
+		OptionsButton(quick, quick.OnOptionsClicked, manager, options);
+		OptionsButton(season, season.OnOptionsClicked, manager, options);
 		party.menuQuickGameMode = quick;
 
 		// One button a game mode, each with its mode asset.
@@ -108,6 +123,14 @@ static class MenuScene
 		}
 
 		Kit.Wire();
+	}
+
+	// The options button: the menu's click sound, then the options menu shown with history.
+	static void OptionsButton(Menu menu, UnityAction click, MenuManager manager, MenuOptions options)
+	{
+		Button b = Kit.Button("buttonOptions", menu.transform);
+		b.onClick.AddPersistentListener(click);
+		b.onClick.AddPersistentListener<GameEngineMenu>(manager.ShowMenu, options);
 	}
 
 	static GameModeDefinition Mode(string name)

@@ -69,6 +69,12 @@ public class GameEngineMenuManager : MonoBehaviour
 		Open(menu);
 	}
 
+	// The show a scene button calls with its one argument: the menu, kept in the history.
+	public void ShowMenu(GameEngineMenu menu)
+	{
+		ShowMenu(menu, true);
+	}
+
 	public void PushMenu(GameEngineMenu menu)
 	{
 		pushed.Add(currentMenu);

@@ -140,4 +140,15 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
 		teamColors[1] = plist.getInt(prefix + "_TeamColor2", teamColors[1]);
 		autoRun = plist.getBool(prefix + "_AutoRun", autoRun);
 	}
+
+	public void SaveGameOptionsForCurrentGameMode()
+	{
+		string prefix = selectedGameModeDefinition.gameSettingsStorageKeyPrefix;
+		plist.setInt(prefix + "_Level", level);
+		plist.setInt(prefix + "_Time", time);
+		plist.setInt(prefix + "_TeamColor1", teamColors[0]);
+		plist.setInt(prefix + "_TeamColor2", teamColors[1]);
+		plist.setBool(prefix + "_AutoRun", autoRun);
+		GameEngineSingleton<GameEngineStorage>.Instance.Save();
+	}
 }

@@ -16,14 +16,15 @@ public abstract class MatchPlay : Play
 	protected void QuickGame()
 	{
 		Do("frames 60", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeQuickGame OnClicked", "frames 2",
-			"call scrollViewTeamsRight ScrollTo 3", "call MenuGameModeQuickGame OnNextClicked", "frames 2",
+			"call scrollViewTeamsRight ScrollTo 3", "call MenuGameModeQuickGame OnNextClicked", "frames 2", "call MenuGameSettings OnNextClicked", "frames 2",
 			"axis Move Horizontal -1 0", "axis Move Horizontal 1 1", "frames 1", "axis Move Horizontal 0 0", "axis Move Horizontal 0 1",
 			"press Pass 0", "press Pass 1", "frames 1", "release Pass 0", "release Pass 1", "frames 2",
 			"call MenuSelectSide OnNextClicked", "frames 2");
 	}
 
-	// A party game of party player 1 against the computer, on a device with one controller; the
-	// party mode's stored match length, when given, is an index of Game's timings (4: 2 minutes).
+	// A party game of party player 1 against the computer, on a device with one controller, its teams
+	// configured through the quick game and game settings menus; the party mode's stored match length,
+	// when given, is an index of Game's timings (4: 2 minutes).
 	protected void PartyGame(int time = 0)
 	{
 		Engine.Reset();
@@ -33,8 +34,7 @@ public abstract class MatchPlay : Play
 			"call MenuGameModePartyMode OnStartClicked", "frames 2",
 			"call MenuGameModePartyMode OnPlayerStateChanged 0", "call MenuGameModePartyMode OnPlayerStateChanged 1",
 			"call MenuGameModePartyMode OnConfigureClicked", "frames 2", "call MenuGameModeQuickGame OnNextClicked", "frames 2",
-			"call MenuSelectSide OnBackClicked", "frames 2", "call MenuGameModeQuickGame OnBackClicked", "frames 2",
-			"call MenuButtonGameModePartyMode OnClicked", "frames 2", "call MenuGameModePartyMode OnStartClicked", "frames 2");
+			"call MenuGameSettings OnNextClicked", "frames 2", "call MenuGameModePartyMode OnStartClicked", "frames 2");
 	}
 
 	// The intro runs, then player 1 takes the kick-off by touching the pass button.

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // The Menu scene's jobs (JOBS.md 1-13), each driven from the start as a player would.
@@ -99,8 +100,8 @@ public class MenuTests : Play
 		Assert.False(quick.buttonNext.interactable);
 		Do("call scrollViewTeamsLeft ScrollTo 4", "call scrollViewTeamsRight ScrollTo 5");
 		Assert.True(quick.buttonNext.interactable);
-		Do("call MenuGameModeQuickGame OnNextClicked", "frames 2", "axis Move Horizontal -1 0", "frames 1", "press Pass 0", "frames 2",
-			"call MenuSelectSide OnNextClicked", "frames 10");
+		Do("call MenuGameModeQuickGame OnNextClicked", "frames 2", "call MenuGameSettings OnNextClicked", "frames 2",
+			"axis Move Horizontal -1 0", "frames 1", "press Pass 0", "frames 2", "call MenuSelectSide OnNextClicked", "frames 10");
 		string hud = Do("show");
 		Assert.Contains("Name (1): FRA", hud);
 		Assert.Contains("Name (2): GER", hud);
@@ -117,7 +118,8 @@ public class MenuTests : Play
 	{
 		Restart(3);
 		Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeQuickGame OnClicked", "frames 2",
-			"call MenuGameModeQuickGame OnNextClicked", "frames 2", "axis Move Horizontal -1 0", "axis Move Horizontal 1 1", "axis Move Horizontal -1 2", "frames 1");
+			"call MenuGameModeQuickGame OnNextClicked", "frames 2", "call MenuGameSettings OnNextClicked", "frames 2",
+			"axis Move Horizontal -1 0", "axis Move Horizontal 1 1", "axis Move Horizontal -1 2", "frames 1");
 		MenuSelectSide side = Find<MenuSelectSide>("MenuSelectSide");
 		Assert.False(side.buttonNext.interactable);
 		Do("press Pass 0", "press Pass 1", "press Pass 2", "frames 2");
@@ -131,6 +133,43 @@ public class MenuTests : Play
 			if (game.HasCtrl(s, false))
 				humans++;
 		Assert.Equal(3, humans);
+	}
+
+	// 8. Game settings on a phone (no controller): Pro, 8 minutes, automatic running and the left team's third kit
+	// (shirt 1, pants and socks 2) start the match with player 1 by touch; the choices are shown again after a restart.
+	// The kit chooser: previous wraps to the fourth kit, next back, a swipe to the left takes the next.
+	[Fact]
+	public void GameSettingsStartTheMatchAndAreKept()
+	{
+		string[] settings = { "frames 5", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeQuickGame OnClicked", "frames 2",
+			"call MenuGameModeQuickGame OnNextClicked", "frames 2" };
+		Restart(0);
+		Do(settings);
+		Do("call MenuGameSettings OnLevelChanged 3", "call MenuGameSettings OnTimeChanged 2", "call MenuGameSettings OnAutoRunChanged true",
+			"call ChangeCharacterColorLeft NextColor", "call ChangeCharacterColorLeft NextColor", "call buttonSettingsNext OnSubmit null", "frames 10");
+		Assert.Contains("Running=Automatic Time=8 min Difficulty=Pro Players=1 players", log.ToString());
+		Game game = Find<Game>("Game");
+		Assert.Equal(Game.Team.Team1, Profile.playersTeam[0]);
+		Assert.True(game.hasCtrl[0] >= 0);
+		TeamDefinition left = Profile.selectedTeam1;
+		Stick player = Engine.AllObjects().ConvertAll(o => o.GetComponent<Stick>()).Find(s => s != null && s.team == Game.Team.Team1 && s.role != Game.Role.Goal);
+		Material[] kit = player.animatedCharacter.meshRenderer.materials;
+		Assert.Equal(new[] { left.colShirt1, left.colPants2, left.colSocks2 }, new[] { kit[1].color, kit[2].color, kit[3].color });
+
+		Restart(0);
+		Do(settings);
+		string screen = Do("show");
+		Assert.Contains("labelLevel: PRO\nlabelTime: 8 MIN\nlabelAutoRun: AUTOMATIC", screen);
+		ChangeCharacterColor chooser = Find<ChangeCharacterColor>("ChangeCharacterColorLeft");
+		Assert.Equal(2, chooser.scrollIndicators.page);
+		Assert.Equal(left.colShirt1, chooser.character.meshRenderer.materials[1].color);
+		Do("call ChangeCharacterColorLeft NextColor", "call ChangeCharacterColorLeft NextColor");
+		Assert.Equal(0, chooser.scrollIndicators.page);
+		Do("call ChangeCharacterColorLeft PrevColor");
+		Assert.Equal(3, chooser.scrollIndicators.page);
+		chooser.OnDrag(new PointerEventData(null) { position = new Vector2(300f, 100f) });
+		chooser.OnEndDrag(new PointerEventData(null) { position = new Vector2(200f, 100f) });
+		Assert.Equal(0, chooser.scrollIndicators.page);
 	}
 
 	// 9. Season: a cup shows its bracket; a league its table, simulated to the end (champion, gold), reset after
@@ -228,18 +267,18 @@ public class MenuTests : Play
 		Assert.Contains("labelHeader: RUNNING", Do("frames 600", "show"));
 	}
 
-	// 13. Options: quality (kept), restore purchases restores nothing, Back returns.
+	// 13. Options, opened by the game modes' options button: quality (kept), restore purchases restores nothing, Back returns.
 	[Fact]
 	public void OptionsSetQualityAndRestoreNothing()
 	{
-		Do("frames 5", "call MenuManager ShowMenu MenuOptions true", "frames 2", "call MenuOptions OnQualityChanged 0");
+		Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", "call buttonOptions OnSubmit null", "frames 2", "call MenuOptions OnQualityChanged 0");
 		MenuOptions options = Find<MenuOptions>("MenuOptions");
 		Assert.Equal(options.colorActiveSettingsButton, options.imageQualityLow.color);
 		Assert.Equal(options.colorInactiveSettingsButton, options.imageQualityHigh.color);
 		Do("call MenuOptions OnRestorePurchases");
 		Assert.Contains("no purchases restored", log.ToString());
 		Assert.False(Menu.IsAPro);
-		Assert.Contains("menu: MenuMain", Do("call MenuOptions OnBackClicked", "frames 2", "show"));
+		Assert.Contains("menu: MenuGameMode", Do("call MenuOptions OnBackClicked", "frames 2", "show"));
 		Restart();
 		Assert.Equal(GameEngineQuality.QualityLevel.Low, GameEngineSingleton<GameEngineQuality>.Instance.GetQualityLevelEnum());
 	}

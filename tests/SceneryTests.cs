@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 // Job 18: the scenery that runs by itself in the menus and around the match.
@@ -23,16 +22,6 @@ public class SceneryTests : Play
 		Do("frames 7");
 		Assert.NotEqual(at.x, finger.anchoredPosition.x);
 		Assert.NotEqual(size.x, finger.localScale.x);
-
-		// ChangeCharacterColor: previous wraps to the fourth kit, next back to the first, a swipe to the left takes the next.
-		ChangeCharacterColor kit = Find<ChangeCharacterColor>("ChangeCharacterColor");
-		Do("call ChangeCharacterColor PrevColor");
-		Assert.Equal(3, kit.scrollIndicators.page);
-		Do("call ChangeCharacterColor NextColor");
-		Assert.Equal(0, kit.scrollIndicators.page);
-		kit.OnDrag(new PointerEventData(null) { position = new Vector2(300f, 100f) });
-		kit.OnEndDrag(new PointerEventData(null) { position = new Vector2(200f, 100f) });
-		Assert.Equal(1, kit.scrollIndicators.page);
 
 		// Glitter: a finished season's page rains confetti that falls and is taken back below the screen.
 		Do("call MenuButtonGameModeSeason OnClicked", "frames 2", "call scrollViewSeasons ScrollTo 1", "frames 2", "call MenuGameModeSeason OnNextClicked");

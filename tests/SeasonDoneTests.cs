@@ -17,10 +17,9 @@ public class SeasonDoneTests : Play
 	// The last match, played to its end on the game's shortest time (2 min), player 1 on the left.
 	string PlayLastMatch()
 	{
-		Do("call MenuGameModeSeason OnNextClicked", "frames 2", "axis Move Horizontal -1 0", "frames 1", "axis Move Horizontal 0 0",
-			"press Pass 0", "frames 1", "release Pass 0", "frames 2");
-		GameEngineSingleton<PlayerProfile>.Instance.time = 4;
-		Do("call MenuSelectSide OnNextClicked", "frames 1");
+		Do("call MenuGameModeSeason OnNextClicked", "frames 2", "call MenuGameSettings OnTimeChanged 4", "call MenuGameSettings OnNextClicked", "frames 2",
+			"axis Move Horizontal -1 0", "frames 1", "axis Move Horizontal 0 0", "press Pass 0", "frames 1", "release Pass 0", "frames 2",
+			"call MenuSelectSide OnNextClicked", "frames 1");
 		for (int i = 0; i < 40 && Find<MenuManager>("MenuManager").CurrentMenu == null; i++)
 			Do("frames 1000");
 		return Do("show");
