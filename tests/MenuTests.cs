@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -9,11 +10,12 @@ public class MenuTests : Play
 	static PlayerProfile Profile { get { return GameEngineSingleton<PlayerProfile>.Instance; } }
 	static GameEngineAudio Audio { get { return GameEngineSingleton<GameEngineAudio>.Instance; } }
 
-	// 1. The main menu with music; a newer version in the patch list asks to update, Update opens the store.
+	// 1. The main menu with music; a newer version in the data folder's patch file asks to update, Update opens the store.
 	[Fact]
 	public void StartOffersANewerVersion()
 	{
-		GameEngineSingleton<GameEnginePatch>.Instance.plist.setString("Global/LatestVersion_Android", "1.1");
+		File.WriteAllText(Path.Combine(data, "GameEnginePatch.json"), "{\"Global/LatestVersion_Android\":\"1.1\"}");
+		Restart();
 		Assert.Contains("labelHeader: NEW VERSION AVAILABLE", Do("frames 5", "show"));
 		Assert.True(Audio.audioSourceBackground.isPlaying);
 		Do("call Dialog(Clone) OnRightButtonClicked", "frames 2");
