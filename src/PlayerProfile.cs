@@ -99,7 +99,7 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
 
 	/// <summary>
 	/// Rank 1.. among the enabled party players by this round's goal difference, then goals; equal
-	/// players share a rank.
+	/// players share a rank. A player who is off has no rank (0).
 	/// </summary>
 	public int ComputeRankingRound(PartyPlayer player)
 	{
@@ -116,6 +116,10 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
 
 	int Rank(PartyPlayer player, System.Func<PartyPlayer, long> score)
 	{
+		if(!player.isEnabled)
+		{
+			return 0;
+		}
 		int rank = 1;
 		foreach (PartyPlayer p in partyPlayers)
 		{

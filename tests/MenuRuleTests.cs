@@ -250,6 +250,17 @@ public class MenuRuleTests : Play
 		Assert.Equal(new[] { 2, 1 }, new[] { Profile.ComputeRankingRound(p[0]), Profile.ComputeRankingRound(p[1]) });
 	}
 
+	// Issue 13: at a round's end the players who are off have no rank, so they neither win nor lose it.
+	[Fact]
+	public void RoundEndLeavesOutPlayersWhoAreOff()
+	{
+		PartyPlayer[] p = Profile.partyPlayers;
+		p[0].isEnabled = p[1].isEnabled = true;
+		Do("frames 5", "call MenuManager ShowMenu MenuGameModePartyMode true", "frames 2", "call MenuGameModePartyMode SimulateWin", "call MenuGameModePartyMode SimulateWin");
+		Assert.True(p[0].wonRounds + p[1].wonRounds >= 1);
+		Assert.Equal(new[] { 0, 0, 0, 0, 0, 0 }, new[] { Profile.ComputeRankingRound(p[2]), Profile.ComputeRankingTotal(p[3]), p[2].wonRounds, p[2].lostRounds, p[3].wonRounds, p[3].lostRounds });
+	}
+
 	// A menu that notes the menu manager's calls.
 	class Probe : GameEngineMenu
 	{
