@@ -123,6 +123,8 @@ static class MenuScene
 		}
 
 		Kit.Wire();
+		foreach (PartyModePlayer p in party.players)
+			p.inputName.onEndEdit.AddPersistentListener(p.OnNameEdited);
 	}
 
 	// The options button: the menu's click sound, then the options menu shown with history.

@@ -174,7 +174,7 @@ public static class Start
 		throw new ArgumentException("no object " + s + " with a " + t.Name);
 	}
 
-	// The current menu, then each active Text with its object's name.
+	// The current menu, then each active Text or InputField with its object's name.
 	static string Show()
 	{
 		var s = new StringBuilder();
@@ -184,8 +184,10 @@ public static class Start
 		foreach (GameObject o in Engine.AllObjects())
 		{
 			Text t = o.GetComponent<Text>();
-			if (t != null && t.enabled && o.activeInHierarchy && t.text != "")
-				s.Append(o.name).Append(": ").Append(t.text.Replace('\n', ' ')).Append('\n');
+			InputField f = o.GetComponent<InputField>();
+			string text = t != null && t.enabled ? t.text : f != null && f.enabled ? f.text : "";
+			if (o.activeInHierarchy && text != "")
+				s.Append(o.name).Append(": ").Append(text.Replace('\n', ' ')).Append('\n');
 		}
 		return s.ToString();
 	}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 public class PartyModePlayer : MonoBehaviour
 {
 	public int index;
-	public Text inputName;
+	public InputField inputName;
 	public Text labelRank;
 	public Text labelRankRound;
 	public Text labelGoals;
@@ -27,5 +27,12 @@ public class PartyModePlayer : MonoBehaviour
 	public PartyPlayer player
 	{
 		get { return GameEngineSingleton<PlayerProfile>.Instance.partyPlayers[index]; }
+	}
+
+	// The end of editing inputName: its text is the party player's name.
+	public void OnNameEdited(string name)
+	{
+		player.playerName = name;
+		inputName.text = player.playerName;
 	}
 }

@@ -1,16 +1,14 @@
 /// <summary>
-/// One party mode player. Everything but the name lives in storage under "PartyMode_Player<index>_",
+/// One party mode player. Everything, the name too, lives in storage under "PartyMode_Player<index>_",
 /// so the values survive scene loads and restarts.
 /// </summary>
 public class PartyPlayer
 {
 	public int index;
-	public string playerName;
 
 	public PartyPlayer(int index)
 	{
 		this.index = index;
-		playerName = "PLAYER " + (index + 1);
 	}
 
 	GameEnginePropertyList plist
@@ -26,6 +24,13 @@ public class PartyPlayer
 	void Set(string key, int value)
 	{
 		plist.setInt("PartyMode_Player" + index + "_" + key, value);
+	}
+
+	// An empty name is no name: the player is "PLAYER <index + 1>".
+	public string playerName
+	{
+		get { return plist.getString("PartyMode_Player" + index + "_Name", "PLAYER " + (index + 1)); }
+		set { if (value == "") plist.Remove("PartyMode_Player" + index + "_Name"); else plist.setString("PartyMode_Player" + index + "_Name", value); }
 	}
 
 	public bool isEnabled
@@ -49,7 +54,7 @@ public class PartyPlayer
 	public int goalsOtherTotal { get { return Get("GoalsOtherTotal"); } set { Set("GoalsOtherTotal", value); } }
 
 	/// <summary>
-	/// Clears the stats; whether the player is enabled stays.
+	/// Clears the stats; whether the player is enabled and the name stay.
 	/// </summary>
 	public void Reset()
 	{

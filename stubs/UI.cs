@@ -70,6 +70,11 @@ public class Slider : Selectable {
 	}
 }
 
+public class InputField : Selectable {
+	public string text = "";
+	public UnityEvent<string> onEndEdit = new UnityEvent<string>();
+}
+
 public class LayoutElement : MonoBehaviour {
 	public float minHeight = -1f, preferredHeight = -1f;
 }

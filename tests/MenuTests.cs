@@ -232,6 +232,20 @@ public class MenuTests : Play
 		Assert.Contains("Type=Quick Game Party", log.ToString());
 	}
 
+	// 10. Party names: the name field's end of editing names the player; the match's Hud shows it, a restart keeps it.
+	[Fact]
+	public void PartyNameShowsInTheMatchAndStays()
+	{
+		Restart(1);
+		string party = "call MenuButtonGameModePartyMode OnClicked";
+		Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", party, "frames 2", "call MenuGameModePartyMode OnStartClicked", "call MenuGameModePartyMode OnConfigureClicked", "frames 2",
+			"call MenuGameModeQuickGame OnBackClicked", "frames 2", party, "frames 2", "call MenuGameModePartyMode OnStartClicked",
+			"call MenuGameModePartyMode OnPlayerStateChanged 0", "call MenuGameModePartyMode OnPlayerStateChanged 1", "call \"PartyModePlayer 1\" OnNameEdited Anna");
+		Assert.Contains("labelPartyPlayerName (1): Anna", Do("call MenuGameModePartyMode OnStartClicked", "frames 10", "show"));
+		Restart();
+		Assert.Contains("inputName: Anna", Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", party, "frames 2", "show"));
+	}
+
 	// 11. Skill game: the player takes each ball to the right goal and shoots; the end shows goals and time, then back.
 	[Fact]
 	public void SkillGameRunsToItsEnd()
