@@ -2,7 +2,8 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 
-// End of the skill game run: the goals and the time (penalties included), then back to the menus.
+// End of the skill game run: the goals and the time (penalties included), the time sent to the skill
+// game leaderboard, then back to the menus.
 public class MenuSkillgame : Menu
 {
 	public Text labelGoals;
@@ -16,6 +17,7 @@ public class MenuSkillgame : Menu
 		game = GameObject.Find("Game").GetComponent<Game>();
 		labelGoals.text = "" + game.stat_score[1];
 		labelTime.text = game.getTimeAsString();
+		GameEngineSingleton<GameEngineGameCenter>.Instance.ReportScore(Defs.leaderboardSkillgame, game.getTimeAsInt());
 	}
 
 	public void OnBackToMenuClicked()

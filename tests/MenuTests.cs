@@ -246,7 +246,8 @@ public class MenuTests : Play
 		Assert.Contains("inputName: Anna", Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", party, "frames 2", "show"));
 	}
 
-	// 11. Skill game: the player takes each ball to the right goal and shoots; the end shows goals and time, then back.
+	// 11. Skill game: the player takes each ball to the right goal and shoots; the end shows goals and time (sent to
+	// the leaderboard), then back.
 	[Fact]
 	public void SkillGameRunsToItsEnd()
 	{
@@ -267,6 +268,7 @@ public class MenuTests : Play
 		Assert.Contains("menu: MenuSkillgame", screen);
 		Assert.Contains("labelGoals: " + Find<Game>("Game").stat_score[1], screen);
 		Assert.Contains("labelTime: " + Find<Game>("Game").getTimeAsString(), screen);
+		Assert.Contains("GameEngineGameCenter: LEADERBOARD_ID_SKILLGAME " + Find<Game>("Game").getTimeAsInt(), log.ToString());
 		Do("call MenuSkillgame OnBackToMenuClicked", "frames 3");
 		Assert.Contains("menu: MenuGameMode", Do("show"));
 	}
