@@ -16,6 +16,7 @@ public static class Start
 		string data = Path.Combine(AppContext.BaseDirectory, "data");
 		int controllers = 2;
 		bool touch = true;
+		string scene = "Menu";
 		for (int i = 0; i < args.Length; i++)
 			if (args[i] == "--data" && i + 1 < args.Length)
 				data = args[++i];
@@ -23,19 +24,21 @@ public static class Start
 				controllers = int.Parse(args[++i]);
 			else if (args[i] == "--no-touch")
 				touch = false;
+			else if (args[i] == "--scene" && i + 1 < args.Length)
+				scene = args[++i];
 			else
 			{
-				Console.Error.WriteLine("usage: Example [--data DIR] [--controllers N] [--no-touch]");
+				Console.Error.WriteLine("usage: Example [--data DIR] [--controllers N] [--no-touch] [--scene NAME]");
 				return;
 			}
-		Boot(data, controllers, touch);
+		Boot(data, controllers, touch, scene);
 		string line;
 		while (!Engine.quit && (line = Console.ReadLine()) != null)
 			Console.Write(Do(line));
 	}
 
-	// Sets up the engine's side and loads the Menu scene.
-	public static void Boot(string dataPath, int controllers = 2, bool touch = true)
+	// Sets up the engine's side and loads the scene (Menu, Game or scrolltest).
+	public static void Boot(string dataPath, int controllers = 2, bool touch = true, string scene = "Menu")
 	{
 		Directory.CreateDirectory(dataPath);
 		Application.persistentDataPath = dataPath;
@@ -46,7 +49,8 @@ public static class Start
 		Input.touchSupported = touch;
 		Engine.RegisterScene("Menu", MenuScene.Build);
 		Engine.RegisterScene("Game", GameScene.Build);
-		Engine.LoadScene("Menu");
+		Engine.RegisterScene("scrolltest", ScrollTestScene.Build);
+		Engine.LoadScene(scene);
 	}
 
 	// Runs one typed command and returns what it prints.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 18: the scenery that runs by itself in the menus and around the match.
+// Job 18: the scenery that runs by itself in the menus and around the match; job 19: the snap scroll test scene.
 public class SceneryTests : Play
 {
 	[Fact]
@@ -78,5 +78,15 @@ public class SceneryTests : Play
 		Application.targetFrameRate = -1;
 		Do("call Hud OnPauseClicked", "frames 2", "call MenuPause OnBackToMenuClicked", "frames 5");
 		Assert.Equal(60, Application.targetFrameRate);
+	}
+
+	// 19. Started with `--scene scrolltest`: a scroll to a page shows it in the label; FillRandom refills and shows the first.
+	[Fact]
+	public void ScrollTestSceneShowsEachPageChange()
+	{
+		Engine.Reset();
+		Start.Boot(data, 2, true, "scrolltest");
+		Assert.Contains("labelActivePage: 1: Count 4/5", Do("call scrolltest Fill 5", "call scrolltest ScrollToPage 3", "frames 30", "show"));
+		Assert.Contains("labelActivePage: 2: Count 1/", Do("call scrolltest FillRandom", "frames 2", "show"));
 	}
 }
