@@ -54,7 +54,12 @@ static class GameScene
 		Ball ball = Kit.Add<Ball>("Ball");
 		Rigidbody body = ball.gameObject.AddComponent<Rigidbody>();
 		body.mass = 0.45f;
-		body.drag = 1f;
+		// The project's gravity is a project setting the first commit lacks: this value and the drag are
+		// worked out from the game's kicks, which were tuned for it. With them a header pass
+		// (Ball.passHeader) lands within a unit of its target 3 to 31 units away, and a shot from the
+		// penalty spot (Ball.shotTo) crosses the goal line under the bar (Game.GOALY).
+		Physics.gravity = new Vector3(0f, -50f, 0f);
+		body.drag = 0.3f;
 		body.angularDrag = 1f;
 		ball.gameObject.AddComponent<TrailRenderer>();
 		Stickman();
