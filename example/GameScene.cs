@@ -21,6 +21,12 @@ static class GameScene
 		hud.canvas = hud.gameObject.AddComponent<Canvas>();
 		game.joypad = hud.gameObject.AddComponent<Joypad>();
 		game.joypad.canvas = hud.canvas;
+		// The touch joypad as a phone shows it, in pixels (the Hud sits at the screen's lower left
+		// corner): the stick at the lower left, button 1 at the lower right under button 2.
+		game.joypad.joyBack = Pad("joyBack", hud.transform, 180f, 180f, 240f);
+		game.joypad.joyFront = Pad("joyFront", game.joypad.joyBack.transform, 0f, 0f, 100f);
+		game.joypad.button1go = Pad("button1go", hud.transform, 1160f, 100f, 160f);
+		game.joypad.button2go = Pad("button2go", hud.transform, 1160f, 280f, 160f);
 		foreach (string name in new[] { "Name (1)", "Name (2)", "Score (1)", "Score (2)", "Time" })
 			Kit.Add<Text>(name, hud.transform, true);
 		Kit.Add<Text>("Seperator", hud.transform, true).text = ":";
@@ -112,6 +118,14 @@ static class GameScene
 		Kit.Add<DestroyIfRuntime>("EditorOnly");
 
 		Kit.Wire();
+	}
+
+	static GameObject Pad(string name, Transform parent, float x, float y, float size)
+	{
+		GameObject go = Kit.Go(name, parent, true);
+		go.transform.localPosition = new Vector3(x, y, 0f);
+		((RectTransform)go.transform).sizeDelta = new Vector2(size, size);
+		return go;
 	}
 
 	static Camera View(string name, Vector3 position, float pitch, float yaw)
