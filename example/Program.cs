@@ -80,13 +80,21 @@ public static class Start
 					Input.SetAxis(InputName(w, v, player ? w[w.Count - 1] : "0"), Number(w[v]));
 					return "";
 				case "touch":
-					Touch[] held = Input.touches;
-					Input.SetTouches(new[] { new Touch { position = new Vector2(Number(w[1]), Number(w[2])), phase = held.Length > 0 ? TouchPhase.Moved : TouchPhase.Began } });
+					// One touch a finger: a finger already down moves.
+					var held = new List<Touch>(Input.touches);
+					int finger = w.Count > 3 ? int.Parse(w[3]) : 0, at = held.FindIndex(t => t.fingerId == finger);
+					Touch touch = new Touch { fingerId = finger, position = new Vector2(Number(w[1]), Number(w[2])), phase = at < 0 ? TouchPhase.Began : TouchPhase.Moved };
+					if (at < 0)
+						held.Add(touch);
+					else
+						held[at] = touch;
+					Input.SetTouches(held.ToArray());
 					return "";
 				case "untouch":
 					Touch[] ended = Input.touches;
 					for (int i = 0; i < ended.Length; i++)
-						ended[i].phase = TouchPhase.Ended;
+						if (ended[i].fingerId == (w.Count > 1 ? int.Parse(w[1]) : 0))
+							ended[i].phase = TouchPhase.Ended;
 					Input.SetTouches(ended);
 					return "";
 				case "show":

@@ -57,6 +57,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
+		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
