@@ -12,9 +12,11 @@ public abstract class MatchPlay : Play
 
 	protected Game game { get { return Find<Game>("Game"); } }
 
-	// A quick game of two players: player 1 on the left side (Team1), player 2 on the right.
-	protected void QuickGame()
+	// A quick game of two players: player 1 on the left side (Team1), player 2 on the right; with one
+	// controller, player 1 on the left against the computer.
+	protected void QuickGame(int controllers = 2)
 	{
+		Restart(controllers);
 		Do("frames 60", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeQuickGame OnClicked", "frames 2",
 			"call scrollViewTeamsRight ScrollTo 3", "call MenuGameModeQuickGame OnNextClicked", "frames 2", "call MenuGameSettings OnNextClicked", "frames 2",
 			"axis Move Horizontal -1 0", "axis Move Horizontal 1 1", "frames 1", "axis Move Horizontal 0 0", "axis Move Horizontal 0 1",
@@ -49,7 +51,7 @@ public class MatchTests : MatchPlay
 	[Fact]
 	public void MatchKicksOffByTouchThenRunsWithThePadAndTheHudClockRuns()
 	{
-		QuickGame();
+		QuickGame(1);
 		Do("frames 700");
 		Assert.Equal(0, game.stat_passes[1]);
 		Assert.Equal(9, game.hasCtrl[0]);
@@ -62,8 +64,20 @@ public class MatchTests : MatchPlay
 		float x = receiver.transform.position.x;
 		Do("axis Move Horizontal 1", "frames 20", "axis Move Horizontal 0");
 		Assert.True(receiver.transform.position.x > x + 1f);
+		// The touch stick at the lower left runs him left, right, up and down.
+		foreach (Vector2 way in new[] { new Vector2(-1f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(0f, -1f) })
+		{
+			Vector3 at = receiver.transform.position;
+			Do("touch " + (180 + way.x * 120) + " " + (180 + way.y * 120), "frames 15");
+			Vector3 run = receiver.transform.position - at;
+			Assert.True(run.x * way.x + run.z * way.y > 1f);
+		}
+		// Held toward the goal, then up to aim, a second finger on Shoot shoots while running: under
+		// the bar, a goal.
+		Do("touch 300 180", "frames 320", "touch 300 300", "touch 1200 270 1", "frames 5", "untouch 1", "frames 60", "untouch");
+		Assert.Equal(1, game.stat_shots[1]);
 		string hud = Do("frames 300", "show");
-		Assert.Contains("Score (1): 0\nScore (2): 0", hud);
+		Assert.Contains("Score (1): 1\nScore (2): 0", hud);
 		Assert.DoesNotContain("Time: 0:00", hud);
 	}
 
