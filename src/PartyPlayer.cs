@@ -16,21 +16,26 @@ public class PartyPlayer
 		get { return GameEngineSingleton<GameEngineStorage>.Instance.plist; }
 	}
 
+	string Key(string key)
+	{
+		return "PartyMode_Player" + index + "_" + key;
+	}
+
 	int Get(string key)
 	{
-		return plist.getInt("PartyMode_Player" + index + "_" + key, 0);
+		return plist.getInt(Key(key), 0);
 	}
 
 	void Set(string key, int value)
 	{
-		plist.setInt("PartyMode_Player" + index + "_" + key, value);
+		plist.setInt(Key(key), value);
 	}
 
 	// An empty name is no name: the player is "PLAYER <index + 1>".
 	public string playerName
 	{
-		get { return plist.getString("PartyMode_Player" + index + "_Name", "PLAYER " + (index + 1)); }
-		set { if (value == "") plist.Remove("PartyMode_Player" + index + "_Name"); else plist.setString("PartyMode_Player" + index + "_Name", value); }
+		get { return plist.getString(Key("Name"), "PLAYER " + (index + 1)); }
+		set { if (value == "") plist.Remove(Key("Name")); else plist.setString(Key("Name"), value); }
 	}
 
 	public bool isEnabled
