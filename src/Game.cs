@@ -3649,7 +3649,7 @@ public class Game : Photon.MonoBehaviour
             {
                 if (!pp.autoRun)
                 {
-                    shiftZ                      = Mathf.Min(joypad.joy.y * 1.75f, 1f) * GOALZ * 0.9f;
+                    shiftZ                      = Mathf.Clamp(joypad.joy.y * 1.75f, -1f, 1f) * GOALZ * 0.9f;
                 }
                 else
                 {
@@ -3975,7 +3975,7 @@ public class Game : Photon.MonoBehaviour
             float shiftZ                        = 0;
             if (!pp.autoRun && HasCtrl(who))
             {
-                shiftZ                          = Mathf.Min(joypad.joy.y * 1.75f, 1f) * GOALZ * 0.9f;
+                shiftZ                          = Mathf.Clamp(joypad.joy.y * 1.75f, -1f, 1f) * GOALZ * 0.9f;
             }
             else if (CCRANDOM_0_1() * 1.5f < pref_offense[b])
             {

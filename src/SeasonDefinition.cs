@@ -47,12 +47,16 @@ public class SeasonDefinition : ScriptableObject
     }
 
     /// <summary>
-    /// Always compares against the free-install count, whatever the install type. The counter is
-    /// keyed by seasonName, so seasons with the same name share it.
+    /// Compares against the paid count unless the first install was FREE, as GetVideosToWatchLeft
+    /// does. The counter is keyed by seasonName, so seasons with the same name share it.
     /// </summary>
     public bool RequiresVideoWatchToUnlock()
     {
-        int num = requiredVideosToUnlockWhenFree.value;
+        int num = requiredVideosToUnlockWhenPaid.value;
+        if (GameEngineSingleton<GameEngineStorage>.Instance.appFirstInstallType == GameEngineStorage.InstallType.FREE)
+        {
+            num = requiredVideosToUnlockWhenFree.value;
+        }
 
         Debug.Log ("SeasonDefinition num: " + num);
 

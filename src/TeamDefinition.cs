@@ -43,11 +43,16 @@ public class TeamDefinition : ScriptableObject
     
     /// <summary>
     /// In quick game mode, the team is only locked when videoLockedForQuickGame is set. Otherwise
-    /// the watched count is checked against the free-install requirement.
+    /// the watched count is checked against the paid requirement, or the free one when the first
+    /// install was FREE.
     /// </summary>
     public bool RequiresVideoWatchToUnlock(bool seasonMode, bool quickGameMode)
     {
-        int num = requiredVideosToUnlockWhenFree.value;
+        int num = requiredVideosToUnlockWhenPaid.value; // default: paid
+        if (GameEngineSingleton<GameEngineStorage>.Instance.appFirstInstallType == GameEngineStorage.InstallType.FREE)
+        {
+            num = requiredVideosToUnlockWhenFree.value;
+        }
 
         // quick game mode -> lock only for this mode, for season mode always lock
         if (quickGameMode == true && this.videoLockedForQuickGame.value == false)

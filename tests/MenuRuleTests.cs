@@ -320,6 +320,21 @@ public class MenuRuleTests : Play
 		Assert.False(season.buttonNext.interactable);
 	}
 
+	// A paid install needs the paid video count (none here) for a season and its teams, as their videos-left labels say.
+	[Fact]
+	public void PaidInstallUnlocksByThePaidVideoCount()
+	{
+		GameEngineSingleton<GameEngineStorage>.Instance.appFirstInstallType = GameEngineStorage.InstallType.PAID;
+		Season("SeasonCup").requiredVideosToUnlockWhenFree.value = 2;
+		Team("Northport").requiredVideosToUnlockWhenFree.value = 2;
+		Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeSeason OnClicked", "frames 2", "call scrollViewTeams ScrollTo 4");
+		MenuGameModeSeason season = Find<MenuGameModeSeason>("MenuGameModeSeason");
+		Assert.Equal("Coast Cup", season.selectedSeason.seasonName);
+		Assert.Equal("Northport", season.selectedTeam.nameTeam);
+		Assert.False(season.selectedTeamNode.panelWatchVideo.gameObject.activeSelf);
+		Assert.True(season.buttonNext.interactable);
+	}
+
 	// The active configuration decides the main menu's buttons; a missing one is logged, not a crash.
 	[Fact]
 	public void GameEngineReadsTheActiveBuildConfiguration()

@@ -247,28 +247,34 @@ public class MenuTests : Play
 	}
 
 	// 11. Skill game: the player takes each ball to the right goal and shoots; the end shows goals and time (sent to
-	// the leaderboard), then back.
+	// the leaderboard), then back. The first shot, with the stick pushed fully down, goes in by the post.
 	[Fact]
 	public void SkillGameRunsToItsEnd()
 	{
 		Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", "call MenuButtonGameModeSkillgame OnClicked", "frames 60");
 		Assert.Contains("labelHeader: SKILL GAME", Do("show"));
 		Do("call DialogTutor(Clone) OnLeftButtonClicked");
+		Game game = Find<Game>("Game");
 		Stick me = Engine.AllObjects().ConvertAll(o => o.GetComponent<Stick>()).Find(s => s != null && s.active);
 		Transform ball = GameObject.Find("Ball").transform;
 		for (int i = 0; i < 600 && GameObject.Find("MenuSkillgame") == null; i++)
 		{
 			float dx = ball.position.x - me.pos3d.x, dz = ball.position.z - me.pos3d.z;
 			bool atBall = Math.Abs(dx) < 1f && Math.Abs(dz) < 1f;
-			if (atBall && me.pos3d.x > 35f)
+			if (atBall && me.pos3d.x > 35f && game.stat_shots[1] == 0)
+			{
+				Do("axis Move Vertical -1 0", "press Shoot 0", "frames 2", "release Shoot 0", "frames 30");
+				Assert.Equal(1, game.stat_score[1]);
+			}
+			else if (atBall && me.pos3d.x > 35f)
 				Do("press Shoot 0", "frames 8", "release Shoot 0");
 			Do("axis Move Horizontal " + (atBall ? 1 : Math.Sign(dx)) + " 0", "axis Move Vertical " + (atBall || Math.Abs(dz) < 0.5f ? 0 : Math.Sign(dz)) + " 0", "frames 10");
 		}
 		string screen = Do("show");
 		Assert.Contains("menu: MenuSkillgame", screen);
-		Assert.Contains("labelGoals: " + Find<Game>("Game").stat_score[1], screen);
-		Assert.Contains("labelTime: " + Find<Game>("Game").getTimeAsString(), screen);
-		Assert.Contains("GameEngineGameCenter: LEADERBOARD_ID_SKILLGAME " + Find<Game>("Game").getTimeAsInt(), log.ToString());
+		Assert.Contains("labelGoals: " + game.stat_score[1], screen);
+		Assert.Contains("labelTime: " + game.getTimeAsString(), screen);
+		Assert.Contains("GameEngineGameCenter: LEADERBOARD_ID_SKILLGAME " + game.getTimeAsInt(), log.ToString());
 		Do("call MenuSkillgame OnBackToMenuClicked", "frames 3");
 		Assert.Contains("menu: MenuGameMode", Do("show"));
 	}
