@@ -27,9 +27,9 @@ public class Bande : MonoBehaviour {
 		if (!scroll){
 			timeUntilScroll -= (Time.unscaledDeltaTime);
 			if (timeUntilScroll < 0){
-				// The first hold uses timeUntilScroll's start value. Later holds are always 3 s,
-				// and timeBetweenScroll is not read.
-				timeUntilScroll = 3.0f;
+				// The first hold uses timeUntilScroll's start value. Later holds last
+				// timeBetweenScroll.
+				timeUntilScroll = timeBetweenScroll;
 				scroll = true;
 			}
 		} else {

@@ -935,7 +935,7 @@ public class Game : Photon.MonoBehaviour
             Team btn = Team.NotSet;
             if (HasPlayers(Team.Team1) && HasPlayers(Team.Team2))
             {
-                btn = (Team)goal;
+                btn = (Team)(3 - goal);
             }
 
             // After a goal, play continues after 15 s, or earlier once the conceding side presses.
@@ -3331,7 +3331,7 @@ public class Game : Photon.MonoBehaviour
                         float cx                = directions[t];
                         float cz                = directions[t + 1];
 
-                        directions[t]           = (int)(Mathf.Cos(rot) * cx + Mathf.Sin(rot) * cz);
+                        directions[t]           = (int)(Mathf.Cos(rot) * cx - Mathf.Sin(rot) * cz);
                         directions[t + 1]       = (int)(Mathf.Sin(rot) * cx + Mathf.Cos(rot) * cz);
                     }
                 }
@@ -3748,7 +3748,7 @@ public class Game : Photon.MonoBehaviour
 
                 // Keeper reaction delay: 0.1 s plus up to 0.2 * (1.2 - keeper rating), with an
                 // extra 0.1 s 5% of the time.
-                goalieDelay                     = 0.1f + CCRANDOM_0_1() * (1.2f - pref_goalie[b]) * 0.2f;
+                goalieDelay                     = 0.1f + CCRANDOM_0_1() * (1.2f - pref_goalie[3 - b]) * 0.2f;
                 if (CCRANDOM_0_1() > 0.95f)
                 {
                     goalieDelay                 += 0.1f;
@@ -4009,7 +4009,7 @@ public class Game : Photon.MonoBehaviour
             hasBall                             = -1;
 
             goalieDelay                         = 0.1f + CCRANDOM_0_1() 
-                                                    * (1.2f - pref_goalie[b]) * 0.2f;
+                                                    * (1.2f - pref_goalie[3 - b]) * 0.2f;
             if (CCRANDOM_0_1() > 0.95f)
             {
                 goalieDelay                     += 0.1f;

@@ -91,7 +91,7 @@ public class Goal : MonoBehaviour
         float force = ball.speed * 0.01f;
         // The swing phase restarts only when the net is nearly at rest, so repeated hits don't
         // jump the sine.
-        if (amplitudeTarget < 0.1f)
+        if (amplitude < 0.1f)
         {
             angle = 0;
         }

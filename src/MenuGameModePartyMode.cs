@@ -343,12 +343,12 @@ public class MenuGameModePartyMode : Menu {
 					p.imageLoserRound.gameObject.SetActive(false);
 					p.imageWinnerRound.gameObject.SetActive(false);
 					if (clearRoundOnStart) {
-						// Compared before rank 1, so when everyone ties at 1 every row shows the
-						// loser mark and none the winner mark.
-						if (rank == GetWorstRankInRound()) {
-							p.imageLoserRound.gameObject.SetActive(true);
-						} else if (rank == 1) {
+						// Rank 1 first, so when everyone ties at 1 every row shows the winner mark,
+						// as each gained a won round and no lost round.
+						if (rank == 1) {
 							p.imageWinnerRound.gameObject.SetActive(true);
+						} else if (rank == GetWorstRankInRound()) {
+							p.imageLoserRound.gameObject.SetActive(true);
 						}
 					}
 					p.labelGoals.text = "Total  " + p.player.goalsSelfTotal + " : " + p.player.goalsOtherTotal;

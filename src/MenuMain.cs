@@ -199,10 +199,10 @@ public class MenuMain : Menu
 		
 		// Find returns null if no game mode name contains "QuickGame".
 		p.selectedGameModeDefinition = p.gameModeDefinitions.Find(x => x.name.Contains("QuickGame"));
-		// The int overload of Random.Range excludes its maximum, so the last team in the list is
-		// never picked. Both sides can draw the same team.
-		p.selectedTeam1 = p.teamDefinitions[UnityEngine.Random.Range(0, p.teamDefinitions.Count - 1)];
-		p.selectedTeam2 = p.teamDefinitions[UnityEngine.Random.Range(0, p.teamDefinitions.Count - 1)];
+		// The int overload of Random.Range excludes its maximum, so Count draws any team in the
+		// list. Both sides can draw the same team.
+		p.selectedTeam1 = p.teamDefinitions[UnityEngine.Random.Range(0, p.teamDefinitions.Count)];
+		p.selectedTeam2 = p.teamDefinitions[UnityEngine.Random.Range(0, p.teamDefinitions.Count)];
 		p.teamColors[0] = 0;
 		p.teamColors[1] = 1;
 		// Demo setup: zero human players, all four seats unassigned, and an empty return target so
