@@ -26,7 +26,7 @@ public class GlitterManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // InitGlitters must run before Reset, because Reset indexes every pool slot.
+        // InitGlitters must run before Reset, so that Reset deactivates every pool slot.
         this.isEmitting = true;
         this.collectedDeltaTime = 0;
         InitGlitters();
@@ -127,7 +127,7 @@ public class GlitterManager : MonoBehaviour
 
     private void DeactivateAllGlitter()
     {
-        for (int i = 0; i < MAX_CNT_GLITTER; i++)
+        for (int i = 0; i < this.glitters.Count; i++)
         {
             GameObject go = (GameObject)this.glitters[i];
             go.SetActive(false);

@@ -180,25 +180,17 @@ public class MenuGameModeQuickGame : Menu
         TeamDefinition teamDefinitionLeft  = GameEngineSingleton<PlayerProfile>.Instance.GetTeamByUniqueId(GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt(storageKey + "_LeftTeam", -1));
         TeamDefinition teamDefinitionRight = GameEngineSingleton<PlayerProfile>.Instance.GetTeamByUniqueId(GameEngineSingleton<GameEngineStorage>.Instance.plist.getInt(storageKey + "_RightTeam", -1));
 
-        // A stored team id of -1, or one no longer found, keeps the null set above, so the view's
-        // default page stands.
-        if (teamDefinitionLeft != null)
-        {
-            leftTeamSelected = teamDefinitionLeft;
-        }
-
-        if (teamDefinitionRight != null)
-        {
-            rightTeamSelected = teamDefinitionRight;
-        }
+        // A stored team id of -1, or one no longer found, leaves the view's default page and the
+        // team it reported as the selection.
 
         // Counts the position among the team nodes, which sit in the sorted order built by
         // BuildTeamNodes; a team from another season finds no match and leaves the default page.
+        // ScrollTo reports the page, which selects the node's team.
         int iTeam = 0;
 
         // setup left page centering
 
-        if (leftTeamSelected != null)
+        if (teamDefinitionLeft != null)
         {
             foreach (Transform transformTeamNode in panelTeamNodesLeft)
             {
@@ -206,7 +198,7 @@ public class MenuGameModeQuickGame : Menu
 
                 // Teams are matched by name, so the definition loaded by id need not be the same
                 // object as the node's.
-                if (teamNode.teamDefinition.nameTeam == leftTeamSelected.nameTeam)
+                if (teamNode.teamDefinition.nameTeam == teamDefinitionLeft.nameTeam)
                 {
                     scrollViewTeamsLeft.ScrollTo(iTeam, false);
                     break;
@@ -218,7 +210,7 @@ public class MenuGameModeQuickGame : Menu
 
         // setup right page centering
 
-        if (rightTeamSelected != null)
+        if (teamDefinitionRight != null)
         {
             // Reset so the right-side count does not carry on from where the left loop stopped.
             iTeam = 0;
@@ -227,7 +219,7 @@ public class MenuGameModeQuickGame : Menu
             {
                 PanelTeamNode teamNode = transformTeamNode.GetComponent<PanelTeamNode>();
 
-                if (teamNode.teamDefinition.nameTeam == rightTeamSelected.nameTeam)
+                if (teamNode.teamDefinition.nameTeam == teamDefinitionRight.nameTeam)
                 {
                     scrollViewTeamsRight.ScrollTo(iTeam, false);
                     break;
