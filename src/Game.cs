@@ -448,7 +448,7 @@ public class Game : Photon.MonoBehaviour
         pref_defense                            = new float[3];
         pref_offense                            = new float[3];
         float pref_random                       = 0.2f; // EASY
-        if (pp.level == 1) pref_random          = BALLD; // NORMAL
+        if (pp.level == 1) pref_random          = 0.25f; // NORMAL
         if (pp.level == 2) pref_random          = 0.38f; // HARD
         if (pp.level == 3) pref_random          = 0.50f; // PRO
         // Skill weights per team index (1 or 2; index 0 is unused): 60% from the team rating plus
@@ -690,7 +690,7 @@ public class Game : Photon.MonoBehaviour
             if ((stick[hadBall].team == Team.Team1 && shift > 0 && stick[hadBall].runDir.x < 0)
                 || (stick[hadBall].team == Team.Team1 && shift < 0 && stick[hadBall].runDir.x > 0))
             {
-                cameraShiftX                    *= BALLD;
+                cameraShiftX                    *= 0.25f;
 
             }
             else
@@ -990,7 +990,7 @@ public class Game : Photon.MonoBehaviour
         {
             // The whistle fires once: adding 0.5 pushes timer past the 0.75 window on the same
             // frame.
-            if (timer > BALLD && timer < 0.75f)
+            if (timer > 0.25f && timer < 0.75f)
             {
                 timer                          += 0.5f;
                 PlayWhistle(Whistle.Intervention);
@@ -1183,14 +1183,14 @@ public class Game : Photon.MonoBehaviour
                                 {
                                     if ((stick[s].pos3d.x * curShift) > (ball.x * curShift) && dist > 1f)
                                     {
-                                        dist    += HALFX;
+                                        dist    += 45f;
                                     }
                                 }
                                 else
                                 {
                                     if ((stick[s].pos3d.x * curShift) < (ball.x * curShift + BLOCKX))
                                     {
-                                        dist    += HALFZ;
+                                        dist    += 25f;
                                     }
                                 }
                             }
@@ -1500,7 +1500,7 @@ public class Game : Photon.MonoBehaviour
         // First half: the first time the 45-minute mark is reached, stoppage time of 1..4 minutes
         // is drawn into timeAdd, which moves the threshold. Only the second crossing ends the
         // period, and the clock is then snapped to the exact boundary.
-        if (period == 1 && end == 0 && time >= (HALFX + timeAdd) * 3600)
+        if (period == 1 && end == 0 && time >= (45f + timeAdd) * 3600)
         {
             if (timeAdd == 0)
             {
@@ -1512,14 +1512,14 @@ public class Game : Photon.MonoBehaviour
                 end                         = 1;
                 timer                       = 0f;
                 kickoff                     = goalkick = corner = throwin = foul = penalty = 0;
-                time                        = (HALFX + timeAdd) * 3600;
+                time                        = (45f + timeAdd) * 3600;
                 PlayWhistle(Whistle.KickOff);
             }
         }
 
         // Period end marks in game minutes: index 1 is 45, 2 is 90, 3 is 105 and 4 is 120. Period
         // 3 and 4 are extra time.
-        float[] flTime                      = new float[] { 0, HALFX, 90, 105, 120 };
+        float[] flTime                      = new float[] { 0, 45, 90, 105, 120 };
         if (period >= 2 && period <= 4 && end == 0 && time >= (flTime[period] + timeAdd) * 3600)
         {
             if (timeAdd == 0)
@@ -1768,11 +1768,11 @@ public class Game : Photon.MonoBehaviour
                         {
                             if (Mathf.Abs(stick[t].pos3d.x) < 5f)
                             {
-                                stick[t].runTo.Set(0, 0, -10f * 5f - t * 5f * BALLD);
+                                stick[t].runTo.Set(0, 0, -10f * 5f - t * 5f * 0.25f);
                             }
                             else
                             {
-                                stick[t].runTo.Set(0, 0, -5.5f * 5f - t * 5f * BALLD);
+                                stick[t].runTo.Set(0, 0, -5.5f * 5f - t * 5f * 0.25f);
                             }
                         }
                         else
@@ -1823,7 +1823,7 @@ public class Game : Photon.MonoBehaviour
         aa[0]                                   = -5f * (isSpace ? 8.7f : 8.8f) ;
 
         Role[] bb                               = new Role[] { Role.Goal, Role.Def, Role.Def, Role.Def, Role.Def, Role.Mid, Role.Mid, Role.Mid, Role.Off, Role.Off, Role.Off };
-        float[] flTime                          = new float[] { 0, HALFX, 90, 105, 120 };
+        float[] flTime                          = new float[] { 0, 45, 90, 105, 120 };
         if (period <= 4)
         {
             time                                = flTime[period] * 3600;
@@ -2311,7 +2311,7 @@ public class Game : Photon.MonoBehaviour
         // and 11 - kater is the opposing keeper (0 or 11).
         int kater                               = (penalty == 1 ? 0 : 11);
         int hasKater                            = 9 + kater;
-        stick[hasKater].runTo.Set(MAXZ * n, 0f, 0f);
+        stick[hasKater].runTo.Set(31f * n, 0f, 0f);
         stick[11 - kater].runTo.Set(44f * n, 0, 0f);
         ball.reset(35f * n, 0f, 0f);
 
@@ -3211,8 +3211,8 @@ public class Game : Photon.MonoBehaviour
                 float shiftZ                    = (stick[who].pos3d.z + joypad.joy.y * BLOCKZ * 2.5f);
                 stick[who].runTo.Set(shiftX, 0.0f, shiftZ);
 
-                joyRunTo[joypad.currentJoypad]  = new Vector2(stick[who].pos3d.x + joypad.joy.x * BLOCKX * BALLD,
-                                                    stick[who].pos3d.z + joypad.joy.y * BLOCKZ * BALLD);
+                joyRunTo[joypad.currentJoypad]  = new Vector2(stick[who].pos3d.x + joypad.joy.x * BLOCKX * 0.25f,
+                                                    stick[who].pos3d.z + joypad.joy.y * BLOCKZ * 0.25f);
             }
             else if(joyRunTo[joypad.currentJoypad].x != 0 || joyRunTo[joypad.currentJoypad].y != 0)
             {
@@ -3337,7 +3337,7 @@ public class Game : Photon.MonoBehaviour
                 }
                 else
                 {
-                    int new_zrot                = (int)(stick[hasBall].runDir.y * 5 * BALLD);
+                    int new_zrot                = (int)(stick[hasBall].runDir.y * 5 * 0.25f);
                     for (int t = 0; directions[t] != 999; t += 2)
                     {
                         if (wz > 0)
@@ -3692,7 +3692,7 @@ public class Game : Photon.MonoBehaviour
             }
             else
             {
-                high                            += Mathf.Clamp(timeBall * BALLD, 0f, 0.5f);
+                high                            += Mathf.Clamp(timeBall * 0.25f, 0f, 0.5f);
             }
 
             float random                        = (1.5f - pref_offense[b]) * high;
@@ -3835,7 +3835,7 @@ public class Game : Photon.MonoBehaviour
                         if (stick[t].pos3d.x * shift >= wx)
                         {
                             float diff          = dist2Sticks(who, t);
-                            if (!runAhead && diff < minDist && diff > GOALZ)
+                            if (!runAhead && diff < minDist && diff > 3.75f)
                             {
                                 minDist         = diff;
                                 checkPass       = t;
@@ -3877,7 +3877,7 @@ public class Game : Photon.MonoBehaviour
             if (checkPass != -1)
             {
                 float dist                      = dist2Sticks(hasBall, checkPass);
-                dist                            *= BALLD;
+                dist                            *= 0.25f;
 
                 float high                      = 0.4f + timeBall * 1f;
                 float force                     = 0.6f + pref_offense[b] * 0.5f;
@@ -3896,7 +3896,7 @@ public class Game : Photon.MonoBehaviour
                 }
                 else
                 {
-                    high                        += Mathf.Clamp(timeBall * BALLD, 0f, 0.5f);
+                    high                        += Mathf.Clamp(timeBall * 0.25f, 0f, 0.5f);
                 }
 
                 float ahead                     = 0f;
@@ -3938,7 +3938,7 @@ public class Game : Photon.MonoBehaviour
                 else
                 {
                     shiftX                      = stick[hasBall].pos3d.x + (5 * shift);
-                    shiftZ                      = CCRANDOM_MINUS1_1() * 5f * BALLD;
+                    shiftZ                      = CCRANDOM_MINUS1_1() * 5f * 0.25f;
                 }
                 ball.passTo(shiftX, shiftZ, high, false, true);
             }
@@ -4142,7 +4142,7 @@ public class Game : Photon.MonoBehaviour
                             {
                                 ball.accX       *= 0.3f;
                                 ball.accZ       *= 0.3f;
-                                ball.accY       = HALFZ;
+                                ball.accY       = 25f;
                             }
                         }
                         else
@@ -4155,8 +4155,8 @@ public class Game : Photon.MonoBehaviour
                             }
                             else
                             {
-                                ball.accX       *= BALLD + iRndX;
-                                ball.accZ       *= BALLD + iRndZ;
+                                ball.accX       *= 0.25f + iRndX;
+                                ball.accZ       *= 0.25f + iRndZ;
                             }
                             ball.accY           *= 1.2f + rnd(-0.2f, 0.2f);
                         }
@@ -4273,7 +4273,7 @@ public class Game : Photon.MonoBehaviour
     {
         bool passReady                          = ((hasBall != who
                                                     && (hasBall == -1 || stick[who].team != stick[hasBall].team))
-                                                    && (ball.flyTime > BALLD || ball.speed >= 40f));
+                                                    && (ball.flyTime > 0.25f || ball.speed >= 40f));
         if (!passReady)
         {
             return;
@@ -5025,7 +5025,7 @@ public class Game : Photon.MonoBehaviour
             timer                           = 0f;
         }
 
-        if(skillgameStep == 1 && hasBall == -1 && timer > BALLD)
+        if(skillgameStep == 1 && hasBall == -1 && timer > 0.25f)
         {
             hud.warningText.gameObject.SetActive(false);
             skillgameStep                   = 2;
