@@ -16,8 +16,8 @@ public class Game : Photon.MonoBehaviour
     /// Scales per-frame steps to a 60 fps reference: 1 at 60 fps, 2 at 30 fps. Anything added as "x
     /// * deltaTimeFactor" per frame therefore advances at the same rate per real second.
     /// </summary>
-    public static float deltaTimeFactor               { get { float factor = deltaTime / 0.01666666666666670f; return factor; } }
-    public static float deltaTime                     { get { float dtime = Time.deltaTime; return dtime; } }
+    public static float deltaTimeFactor               { get { return deltaTime / 0.01666666666666670f; } }
+    public static float deltaTime                     { get { return Time.deltaTime; } }
 
     public const int    distanceTableSize             = 450;
     public static Recorder recorder = null;
@@ -334,8 +334,8 @@ public class Game : Photon.MonoBehaviour
             no = 0; 
         }
 
-        GameObject walls                        = GameObject.Find("Locations");
-        Location[] locations                    = walls.transform.GetComponentsInChildren<Location>(true);
+        GameObject locationsRoot                = GameObject.Find("Locations");
+        Location[] locations                    = locationsRoot.transform.GetComponentsInChildren<Location>(true);
         Transform field                         = null;
         foreach (Location location in locations)
         {
@@ -370,7 +370,7 @@ public class Game : Photon.MonoBehaviour
             for(int y = 0; y < cy; y++)
             {
                 GameObject fieldPart            = new GameObject("Field." + x + "." + y);
-                fieldPart.transform.SetParent(walls.transform);
+                fieldPart.transform.SetParent(locationsRoot.transform);
                 fieldPart.transform.position    = new Vector3(-fieldX * 0.5f + fieldXDelta * 0.5f + x * fieldXDelta, 
                                                         field.position.y, 
                                                         -fieldY * 0.5f + fieldYDelta * 0.5f + y * fieldYDelta);
@@ -394,7 +394,7 @@ public class Game : Photon.MonoBehaviour
         {
             if (t != 0)
             {
-                stick[t]                        = (Stick)Instantiate(stick[0]);
+                stick[t]                        = Instantiate(stick[0]);
             }
             stick[t].KI                         = t;
             // Staggers the per-stick timers so AI re-evaluation is spread across frames.
@@ -632,7 +632,7 @@ public class Game : Photon.MonoBehaviour
 
             for (int t = 1; t < 32; t++)
             {
-                balls[t]                        = (Ball)Instantiate(ball);
+                balls[t]                        = Instantiate(ball);
             }
             for (int t = 1; t < 16; t++)
             {
@@ -932,15 +932,15 @@ public class Game : Photon.MonoBehaviour
                 endCam(Reason.Goal);
             }
 
-            Team btn = Team.NotSet;
+            Team onlyTeam = Team.NotSet;
             if (HasPlayers(Team.Team1) && HasPlayers(Team.Team2))
             {
-                btn = (Team)(3 - goal);
+                onlyTeam = (Team)(3 - goal);
             }
 
             // After a goal, play continues after 15 s, or earlier once the conceding side presses.
-            // btn stays NotSet unless both teams have human players, so then any player may press.
-            if (timer > 15f || (timer > 1f && joypad.ButtonPush(0, true, btn)))
+            // onlyTeam stays NotSet unless both teams have human players, so then any player may press.
+            if (timer > 15f || (timer > 1f && joypad.ButtonPush(0, true, onlyTeam)))
             {
                 endCam(Reason.Goal);
 
@@ -956,17 +956,17 @@ public class Game : Photon.MonoBehaviour
             // Throw-ins (20/21) wait 1 s; goal kicks and corners wait 3 s. A press by the
             // restarting team after 1 s skips the wait.
             float   maxTime = (out_ == 20 || out_ == 21) ? 1f : 3f;
-            Team btn        = Team.NotSet;
+            Team onlyTeam   = Team.NotSet;
             if (out_ == 1 || out_ == 10 || out_ == 20)
             {
-                btn         = Team.Team1;
+                onlyTeam    = Team.Team1;
             }
             else
             {
-                btn         = Team.Team2;
+                onlyTeam    = Team.Team2;
             }
 
-            if (timer > maxTime || (timer > 1f && joypad.ButtonPush(0, true, btn)))
+            if (timer > maxTime || (timer > 1f && joypad.ButtonPush(0, true, onlyTeam)))
             {
                 if (out_ == 1 || out_ == 2)
                 {
@@ -1059,7 +1059,7 @@ public class Game : Photon.MonoBehaviour
             }
             else if (pp.demo || !HasCtrl(hasBall) || timer > 10f)
             {
-                joypad.button1					= -1;
+                joypad.button1					= Joypad.PUSH_END;
             }
         }
 
@@ -1109,11 +1109,9 @@ public class Game : Photon.MonoBehaviour
                     // Random.Range with ints excludes the upper bound, so with probability 0.9 the
                     // index is 1 .. Length - 2. Otherwise it is 0, the same clip as the kickoff
                     // whistle.
-                    int audioClipIndex          = audioClipWhistle.Length;
-                    whistleIndex                = UnityEngine.Random.Range(1, audioClipIndex - 1);
+                    whistleIndex                = UnityEngine.Random.Range(1, audioClipWhistle.Length - 1);
                 }
-                AudioClip audioClipWhistlePlay  = audioClipWhistle[whistleIndex];
-                PlayRecordableAudioClip(audioClipWhistlePlay, point);
+                PlayRecordableAudioClip(audioClipWhistle[whistleIndex], point);
                 break;
         }
     }
@@ -1161,7 +1159,7 @@ public class Game : Photon.MonoBehaviour
                         float curShift          = side * -1;
                         if (pp.playersTeam[t] == Team.Team2) curShift = -curShift;
 
-                        float maxDist           = 9999f;
+                        float minDist           = 9999f;
                         int newCtrl             = -1;
 
                         int teamOffset          = (pp.playersTeam[t] == Team.Team1 ? 0 : 11);
@@ -1198,9 +1196,9 @@ public class Game : Photon.MonoBehaviour
                             {
                                 dist            += Mathf.Abs(stick[s].pos3d.z - ball.z) * 2;
                             }
-                            if (dist < maxDist)
+                            if (dist < minDist)
                             {
-                                maxDist         = dist;
+                                minDist         = dist;
                                 newCtrl         = s;
                             }
                         }
@@ -1225,16 +1223,15 @@ public class Game : Photon.MonoBehaviour
         if (penalty != 0 && penaltyStep >= 2)
         {
             penaltyStep++;
-            // Here kater is the defending keeper (index 11 when Team1 kicks, 0 when Team2 kicks).
-            // This is the opposite of the meaning in preparePenalty.
-            int kater                   = (penalty == 1 ? 11 : 0);
+            // The defending keeper: index 11 when Team1 kicks, 0 when Team2 kicks.
+            int keeper                  = (penalty == 1 ? 11 : 0);
             bool bounce                 = false;
 
             // KEEPER ---------------------------------------------
 
             if (!bounce
-                && Mathf.Abs(stick[kater].pos3d.x - ball.x) < 0.4f
-                && Mathf.Abs(stick[kater].pos3d.z - ball.z) < 1.25f)
+                && Mathf.Abs(stick[keeper].pos3d.x - ball.x) < 0.4f
+                && Mathf.Abs(stick[keeper].pos3d.z - ball.z) < 1.25f)
             {
                 if ((ball.x > 0f && ball.accX > 0f) || (ball.x < 0f && ball.accX < 0f))
                 {
@@ -1268,7 +1265,7 @@ public class Game : Photon.MonoBehaviour
 
                     // Shootout rounds are numbered from 0: kicks 1 and 2 are round 0, kicks 3 and
                     // 4 are round 1.
-                    hud.SetPenaltyResult((int)penalty, goal != 0,  (shootout - 1) / 2);
+                    hud.SetPenaltyResult(penalty, goal != 0,  (shootout - 1) / 2);
 
                     if(goal != 0)
                     {
@@ -1564,9 +1561,7 @@ public class Game : Photon.MonoBehaviour
         {
             if (goal != 0 || out_ != 0)
             {
-                // This local shadows the field "end", which is why the field is written as
-                // this.end below.
-                bool end                    = false;
+                bool decided                = false;
                 // Early decision during the first five rounds. diff1 and diff2 are the kicks each
                 // side still has left; for example, at shootout 7, diff1 = 5 - 4 = 1 and diff2 = 5
                 // - 3 = 2. One side leading by more than the other can still score ends it.
@@ -1577,12 +1572,12 @@ public class Game : Photon.MonoBehaviour
 
                     if ((stat_score[1] > (stat_score[2] + diff2))      || (stat_score[2] > (stat_score[1] + diff1)))
                     {
-                        end                     = true;
+                        decided                 = true;
                     }
                 }
                 // From shootout 10 on, the result is checked only after both teams have kicked
                 // (even count). A tie keeps the sudden-death rounds going.
-                if ((shootout >= 10 && shootout % 2 == 0) || end)
+                if ((shootout >= 10 && shootout % 2 == 0) || decided)
                 {
                     if (stat_score[1] != stat_score[2])
                     {
@@ -1660,11 +1655,11 @@ public class Game : Photon.MonoBehaviour
             if (!pp.demo && !isTutor && !isShootout && !isParty && !isMultiplayer)
             {
                 // Possession percentage, rounded. For example, 700 against 300 frames gives 70,
-                // which unlocks the achievement. If both counts are 0, max is 0 and the float
+                // which unlocks the achievement. If both counts are 0, total is 0 and the float
                 // division yields NaN.
-                float max                       = stat_ball[1] + stat_ball[2];
+                float total                     = stat_ball[1] + stat_ball[2];
                 float h1                        = stat_ball[1];
-                int p                           = (int)((h1 / max) * 100f + 0.5f);
+                int p                           = (int)((h1 / total) * 100f + 0.5f);
                 if (p >= 70)
                 {
                     GameEngineSingleton<GameEngineGameCenter>.Instance.UnlockAchievement(Defs.achievementBallPossession);
@@ -1790,7 +1785,7 @@ public class Game : Photon.MonoBehaviour
                         if (stick[t].life > 1f)
                         {
                             stick[t].life       = 0f;
-                            stick[t].runTo.Set(Mathf.Sin((float)stick[t].KI) * 5f * 0.75f, 0f,
+                            stick[t].runTo.Set(Mathf.Sin(stick[t].KI) * 5f * 0.75f, 0f,
                                                 -5f + Mathf.Sin(stick[t].KI * 1.2f) * 5f * 0.75f);
                         }
 
@@ -1819,10 +1814,10 @@ public class Game : Photon.MonoBehaviour
 
         // Formation as (x, z) pairs per team index, with the keeper first. x is mirrored by side,
         // so Team2 uses the same spots on the other half. Entry 0 is replaced just below.
-        float[] aa                              = new float[]{0,0 , -27.5f, -16f , -30f, -5f , -30f, 5f , -27.5f, 16f , -17.5f, -14f , -15f, 0 , -17.5f, 14f , -5f, -12.5f , -5f, 0 , -5f, 12.5f };
-        aa[0]                                   = -5f * (isSpace ? 8.7f : 8.8f) ;
+        float[] formation                       = new float[]{0,0 , -27.5f, -16f , -30f, -5f , -30f, 5f , -27.5f, 16f , -17.5f, -14f , -15f, 0 , -17.5f, 14f , -5f, -12.5f , -5f, 0 , -5f, 12.5f };
+        formation[0]                            = -5f * (isSpace ? 8.7f : 8.8f) ;
 
-        Role[] bb                               = new Role[] { Role.Goal, Role.Def, Role.Def, Role.Def, Role.Def, Role.Mid, Role.Mid, Role.Mid, Role.Off, Role.Off, Role.Off };
+        Role[] formationRoles                   = new Role[] { Role.Goal, Role.Def, Role.Def, Role.Def, Role.Def, Role.Mid, Role.Mid, Role.Mid, Role.Off, Role.Off, Role.Off };
         float[] flTime                          = new float[] { 0, 45, 90, 105, 120 };
         if (period <= 4)
         {
@@ -1845,27 +1840,27 @@ public class Game : Photon.MonoBehaviour
                 stick[t + 11].pos3d.Set(1.8f +         t * 5f * 0.09f, 0f,  0f -       t * 5f * 0.2f); 
             }
 
-            float wallwidth                     = 2f;
+            float jitter                        = 2f;
             if (t == 0 || t == 11)
             {
-                wallwidth                       = 0f;
+                jitter                          = 0f;
             }
 
             if (period == 1)
             {
-                stick[t].role                   = bb[t];
-                stick[t + 11].role              = bb[t];
+                stick[t].role                   = formationRoles[t];
+                stick[t + 11].role              = formationRoles[t];
             }
 
             // Running targets get up to ±2 of jitter (the keeper 0) so players do not stand
             // exactly on basePos. basePos keeps the exact spot.
-            stick[t].runTo.Set(-aa[t * 2] * side + CCRANDOM_MINUS1_1() * wallwidth, 0,
-                                aa[t * 2 + 1] + CCRANDOM_MINUS1_1() * wallwidth);
-            stick[t + 11].runTo.Set(aa[t * 2] * side + CCRANDOM_MINUS1_1() * wallwidth, 0,
-                                aa[t * 2 + 1] + CCRANDOM_MINUS1_1() * wallwidth);
+            stick[t].runTo.Set(-formation[t * 2] * side + CCRANDOM_MINUS1_1() * jitter, 0,
+                                formation[t * 2 + 1] + CCRANDOM_MINUS1_1() * jitter);
+            stick[t + 11].runTo.Set(formation[t * 2] * side + CCRANDOM_MINUS1_1() * jitter, 0,
+                                formation[t * 2 + 1] + CCRANDOM_MINUS1_1() * jitter);
 
-            stick[t].basePos.Set(-aa[t * 2] * side, 0, aa[t * 2 + 1]);
-            stick[t + 11].basePos.Set(aa[t * 2] * side, 0, aa[t * 2 + 1]);
+            stick[t].basePos.Set(-formation[t * 2] * side, 0, formation[t * 2 + 1]);
+            stick[t + 11].basePos.Set(formation[t * 2] * side, 0, formation[t * 2 + 1]);
         }
 
         for (int t = 0; t < sticks; t++)
@@ -1993,12 +1988,12 @@ public class Game : Photon.MonoBehaviour
 
         float shift                             = side * -1;
         // Goal kick spot: on the half of the goal where the ball went out, 6 units off centre.
-        float player                            = (outPos.z > 0 ? 1 : -1) * 5 * 1.2f;
+        float spotZ                             = (outPos.z > 0 ? 1 : -1) * 5 * 1.2f;
 
         if (out_ == 1)
         {
-            ball.reset(-(HALFX - BLOCKX) * shift, 0f, player);
-            stick[0].runTo.Set(-(HALFX - 0.5f) * shift, 0f, player * 0.9f);
+            ball.reset(-(HALFX - BLOCKX) * shift, 0f, spotZ);
+            stick[0].runTo.Set(-(HALFX - 0.5f) * shift, 0f, spotZ * 0.9f);
 
             hasBall                             = 0;
             hadBall                             = hasBall;
@@ -2006,8 +2001,8 @@ public class Game : Photon.MonoBehaviour
         }
         else if (out_ == 2)
         {
-            ball.reset((HALFX - BLOCKX) * shift, 0f, player);
-            stick[11].runTo.Set((HALFX - 0.5f) * shift, 0f, player * 0.9f);
+            ball.reset((HALFX - BLOCKX) * shift, 0f, spotZ);
+            stick[11].runTo.Set((HALFX - 0.5f) * shift, 0f, spotZ * 0.9f);
 
             hasBall                             = 11;
             hadBall                             = hasBall;
@@ -2098,42 +2093,42 @@ public class Game : Photon.MonoBehaviour
         // Corner taker: stick 7 for the positive-z flag and 5 otherwise (other indices in Space
         // and the tutorial), plus 11 for Team2. The second SetCtrl gives the defending human a
         // player near the box.
-        float player                            = (outPos.z > 0 ? 1 : -1) * 5 * 4.9f;
-        int ed                                  = (player > 0 ? 7 : 5);
+        float spotZ                             = (outPos.z > 0 ? 1 : -1) * 5 * 4.9f;
+        int taker                               = (spotZ > 0 ? 7 : 5);
         if (isSpace)
         {
-            ed                                  = (player > 0 ? 9 : 8);
+            taker                               = (spotZ > 0 ? 9 : 8);
         }
         else if (isTutor)
         {
-            ed                                  = (player > 0 ? 6 : 5);
+            taker                               = (spotZ > 0 ? 6 : 5);
         }
 
         if (out_ == 11)
         {
-            ed                                  += 11;
+            taker                               += 11;
         }
 
         shift                                   = side * -1;
         if (out_ == (int)Game.Out.Corner1)
         {
-            ball.reset((HALFX - 0.5f) * shift, 0, player);
-            stick[ed].runTo.Set((HALFX + 0.5f) * shift, 0, player * 1.1f);
+            ball.reset((HALFX - 0.5f) * shift, 0, spotZ);
+            stick[taker].runTo.Set((HALFX + 0.5f) * shift, 0, spotZ * 1.1f);
 
-            hasBall                             = ed;
+            hasBall                             = taker;
             hadBall                             = hasBall;
             SetCtrl(hasBall);
-            SetCtrl(player < 0 ? 13 : 14);
+            SetCtrl(spotZ < 0 ? 13 : 14);
         }
         else if (out_ == (int)Game.Out.Corner2)
         {
-            ball.reset(-(HALFX - 0.5f) * shift, 0, player);
-            stick[ed].runTo.Set(-(HALFX + 0.5f) * shift, 0, player * 1.1f);
+            ball.reset(-(HALFX - 0.5f) * shift, 0, spotZ);
+            stick[taker].runTo.Set(-(HALFX + 0.5f) * shift, 0, spotZ * 1.1f);
 
-            hasBall                             = ed;
+            hasBall                             = taker;
             hadBall                             = hasBall;
             SetCtrl(hasBall);
-            SetCtrl(player < 0 ? 2 : 3);
+            SetCtrl(spotZ < 0 ? 2 : 3);
         }
 
         corner                                  = out_;
@@ -2225,34 +2220,34 @@ public class Game : Photon.MonoBehaviour
             }
         }
 
-        float player                            = outPos.x;
-        float side                              = (outPos.z > 0 ? 1 : -1) * 5 * 6;
+        float spotX                             = outPos.x;
+        float spotZ                             = (outPos.z > 0 ? 1 : -1) * 5 * 6;
 
-        int ed                                  = (out_ == (int)Game.Out.Throwin1 ? 1 : 12);
-        float dist                              = 9999f;
-        int find                                = -1;
+        int firstIndex                          = (out_ == (int)Game.Out.Throwin1 ? 1 : 12);
+        float bestDist                          = 9999f;
+        int taker                               = -1;
         // The taker is the nearest active player among indices 1..7 of the team. If none of them
-        // is active, find stays -1.
-        for (int t = ed; t < ed + 7; t++)
+        // is active, taker stays -1.
+        for (int t = firstIndex; t < firstIndex + 7; t++)
         {
             if (!stick[t].active)
             {
                 continue;
             }
 
-            float d                             = distance(player, side, stick[t].pos3d.x, stick[t].pos3d.z);
-            if (d < dist)
+            float d                             = distance(spotX, spotZ, stick[t].pos3d.x, stick[t].pos3d.z);
+            if (d < bestDist)
             {
-                dist                            = d;
-                find                            = t;
+                bestDist                        = d;
+                taker                           = t;
             }
         }
 
-        stick[find].runTo.Set(player, 0, side);
+        stick[taker].runTo.Set(spotX, 0, spotZ);
 
-        ball.reset(player, 0, side * 0.95f);
+        ball.reset(spotX, 0, spotZ * 0.95f);
 
-        hasBall                                 = find;
+        hasBall                                 = taker;
         hadBall                                 = hasBall;
         SetCtrl(hasBall);
 
@@ -2355,10 +2350,10 @@ public class Game : Photon.MonoBehaviour
 
         Vector2 lineShift                       = joypad.joy;
         lineShift.Normalize();
-        float s1                                = 1f * 1f * BLOCKX * 0.5f;
+        float startDist                         = 1f * 1f * BLOCKX * 0.5f;
         float incDist                           = 1f * 1f * BLOCKX * 0.02f;
-        float side                              = 1f;
-        float side2                             = 2.5f;
+        float radiusStep                        = 1f;
+        float wideRadiusStep                    = 2.5f;
 
         for (int t = 0; t < 2; t++)
         {
@@ -2366,18 +2361,18 @@ public class Game : Photon.MonoBehaviour
             float shiftZ                        = stick[who].pos3d.z;
             for (int u = 1; u < 10; u++)
             {
-                shiftX                          += lineShift.x * (s1 + u * incDist);
-                shiftZ                          += lineShift.y * (s1 + u * incDist);
-                float parallel                  = (t == 0 ? side + (side * u) : side2 * u);
+                shiftX                          += lineShift.x * (startDist + u * incDist);
+                shiftZ                          += lineShift.y * (startDist + u * incDist);
+                float radius                    = (t == 0 ? radiusStep + (radiusStep * u) : wideRadiusStep * u);
 
                 float minDist                   = 9999f;
-                int checkBall                   = (stick[who].team == Team.Team1 ? 0 : 11);
-                for (int r = 0 + checkBall; r < 11 + checkBall; r++)
+                int teamOffset                  = (stick[who].team == Team.Team1 ? 0 : 11);
+                for (int r = 0 + teamOffset; r < 11 + teamOffset; r++)
                 {
                     if (r == who || !stick[r].canRun()) continue;
 
                     float dist                  = distance(shiftX, shiftZ, stick[r].pos3d.x, stick[r].pos3d.z);
-                    if (dist < parallel)
+                    if (dist < radius)
                     {
                         minDist                 = dist;
                         return r;
@@ -2420,9 +2415,8 @@ public class Game : Photon.MonoBehaviour
                 continue;
             }
 
-            Vector2 swipe                       = touch.position;
             Camera cam                          = cameraMove.GetComponent<Camera>();
-            Ray ray                             = cam.ScreenPointToRay(swipe);
+            Ray ray                             = cam.ScreenPointToRay(touch.position);
             RaycastHit hit;
             Physics.Raycast(ray, out hit);
 
@@ -2467,7 +2461,7 @@ public class Game : Photon.MonoBehaviour
         {
             if (touchEndNodeSpace.x != 0 || touchEndNodeSpace.y != 0)    // Patch
             {
-                joypad.button2                  = -1;
+                joypad.button2                  = Joypad.PUSH_END;
                 touchEndNodeSpaceSaved          = touchEndNodeSpace;
 
             }
@@ -2545,8 +2539,7 @@ public class Game : Photon.MonoBehaviour
                         {
                             // Press length adds height, up to 0.5 at 0.666 s or longer; for
                             // example, a 0.333 s press adds 0.25.
-                            float height        = Mathf.Min(0.5f, (lastButtonTime / 0.666f) * 0.5f);
-                            high                += height;
+                            high                += Mathf.Min(0.5f, (lastButtonTime / 0.666f) * 0.5f);
                         }
                         else
                         {
@@ -2564,8 +2557,7 @@ public class Game : Photon.MonoBehaviour
                             float shiftX        = ball.x + joypad.joy.x * BLOCKX * 6;
                             float shiftZ        = ball.z + joypad.joy.y * BLOCKZ * 6;
 
-                            float height        = Mathf.Min(0.5f, (lastButtonTime / 0.666f) * 0.5f);
-                            high                += height;
+                            high                += Mathf.Min(0.5f, (lastButtonTime / 0.666f) * 0.5f);
 
                             ball.passHigh(shiftX, shiftZ, high);
                         }
@@ -2831,7 +2823,7 @@ public class Game : Photon.MonoBehaviour
                 {
                     penaltyStep                 = 2;
 
-                    bool pass                   = true;
+                    bool shot                   = true;
                     float z;
                     float height                = 0.7f;
 
@@ -2841,13 +2833,12 @@ public class Game : Photon.MonoBehaviour
                     {
                         if(lastButtonPushed == 1)
                         {
-                            pass                = false;
+                            shot                = false;
                         }
 
                         // Press length adds up to 0.8 height. Above 1.3 total, the aim widens by
-                        // 1.5 and a shot (pass == true) gets 75% more lift.
-                        float diff              = Mathf.Min(0.8f, (lastButtonTime / 0.666f) * 0.8f);
-                        height                  += diff;
+                        // 1.5 and a shot gets 75% more lift.
+                        height                  += Mathf.Min(0.8f, (lastButtonTime / 0.666f) * 0.8f);
 
                         if(!pp.autoRun)
                         {
@@ -2858,14 +2849,14 @@ public class Game : Photon.MonoBehaviour
                             z                   = ((touchEndNodeSpaceSaved.z > 0 ? 1f : -1f) * 0.7f
                                                     + 0.3f * CCRANDOM_0_1()) * GOALZ;
                             height              += 0.2f + CCRANDOM_0_1() * 0.5f;
-                            pass                = true;
+                            shot                = true;
                         }
                     }
                     else
                     {
                         if (CCRANDOM_0_1() < 0.3f)
                         {
-                            pass                = false;
+                            shot                = false;
                         }
                         // AI takers with a higher offense rating aim for a corner at ±3.375 more
                         // often; otherwise they aim anywhere within the goal.
@@ -2889,12 +2880,12 @@ public class Game : Photon.MonoBehaviour
                     if (height > 1.3f)
                     {
                         z                       *= 1.5f;
-                        extraHeight             = pass;
+                        extraHeight             = shot;
                     }
 
                     shift                       = ball.x < 0 ? -1 : 1;
 	
-                    if (pass)
+                    if (shot)
                     {
                         ball.shotTo(HALFX * shift, z, height, false, false);
                         if(extraHeight)
@@ -2915,8 +2906,8 @@ public class Game : Photon.MonoBehaviour
                     lastButtonPushed            = 0;
 
 
-                    int kater                   = (penalty == 1 ? 11 : 0);
-                    if(HasCtrl(kater))
+                    int keeper                  = (penalty == 1 ? 11 : 0);
+                    if(HasCtrl(keeper))
                     {
                         if (!pp.autoRun)
                         {
@@ -2934,7 +2925,7 @@ public class Game : Photon.MonoBehaviour
                         // Otherwise it dives to a random depth, to the far side 40% of the time,
                         // the near side 40%, and stays short 20%.
                         bool middle             = false;
-                        if (height < 0.8f && Mathf.Abs(z) < 0.8f && !pass)
+                        if (height < 0.8f && Mathf.Abs(z) < 0.8f && !shot)
                             middle              = true;
 
                         z                       = (0.5f + CCRANDOM_0_1() * 0.5f) * GOALZ;
@@ -2956,8 +2947,8 @@ public class Game : Photon.MonoBehaviour
                             z                   *= 0.2f;
                         }
                     }
-                    stick[kater].runTo.z        = z;
-                    stick[kater].doGoalJump(2.25f);
+                    stick[keeper].runTo.z       = z;
+                    stick[keeper].doGoalJump(2.25f);
                 }
                 return;
             }
