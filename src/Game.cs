@@ -3059,11 +3059,11 @@ public class Game : Photon.MonoBehaviour
             float shiftX                        = 0;
             float shiftTo                       = 0;
 
-            float z                             = CCRANDOM_0_1() * BLOCKX;
+            float xOffset                       = CCRANDOM_0_1() * BLOCKX;
 
             if (otherTeam)
             {
-                z                               *= -1;
+                xOffset                         *= -1;
                 // Defending
                 if (stick[who].role == Role.Def)
                 {
@@ -3090,13 +3090,13 @@ public class Game : Photon.MonoBehaviour
                 }
                 if (stick[who].role == Role.Mid)
                 {
-                    z                           += BLOCKX;
+                    xOffset                     += BLOCKX;
                     shiftX                      = -BLOCKX * 3;
                     shiftTo                     = BLOCKX * 3;
                 }
                 if (stick[who].role == Role.Off)
                 {
-                    z                           += BLOCKX * 2;
+                    xOffset                     += BLOCKX * 2;
                     shiftX                      = -BLOCKX;
                     shiftTo                     = HALFZ;
                 }
@@ -3107,14 +3107,14 @@ public class Game : Photon.MonoBehaviour
                 // Outfield target x lies in a role band [shiftX, shiftTo], in units where positive
                 // points toward the opponent's goal, and moves with the ball's x. It is only
                 // applied when the current target is far enough off, to limit jitter.
-                float x                         = (wx + (bx / width) * (shiftTo - shiftX) + z);
+                float x                         = (wx + (bx / width) * (shiftTo - shiftX) + xOffset);
                 if (x > shiftTo)
                 {
-                    x                           = shiftTo + z;
+                    x                           = shiftTo + xOffset;
                 }
                 if (x < shiftX)
                 {
-                    x                           = shiftX + z;
+                    x                           = shiftX + xOffset;
                 }
                 if ((sameTeam && (stick[who].runTo.x * shift < x - BLOCKX || stick[who].runTo.x * shift > x + BLOCKX * 4))
                 || (otherTeam && (stick[who].runTo.x * shift < x - BLOCKX * 4 || stick[who].runTo.x * shift > x + BLOCKX)))
@@ -3712,28 +3712,28 @@ public class Game : Photon.MonoBehaviour
                     high                        *= 0.75f;
                 }
 
-                bool weak                       = false;
-                // Weak-shot chance rises with distance: 0 at 3 blocks and 1 at 10 blocks from the
+                bool overGoal                   = false;
+                // Over-the-bar chance rises with distance: 0 at 3 blocks and 1 at 10 blocks from the
                 // line, applied only for heights above 1.2.
-                float dele                      = (Mathf.Abs(ball.x - shiftX) - BLOCKX * 3) / (BLOCKX * 7);
-                if (high > 1.2f && rnd(0f, 1f) < dele)
+                float overGoalChance            = (Mathf.Abs(ball.x - shiftX) - BLOCKX * 3) / (BLOCKX * 7);
+                if (high > 1.2f && rnd(0f, 1f) < overGoalChance)
                 {
-                    weak                        = true;
+                    overGoal                    = true;
                 }
                 if(isSkillgame)
                 {
-                    weak                        = false;
+                    overGoal                    = false;
                 }
                 float shiftZ2                   = shiftZ + CCRANDOM_MINUS1_1() * dist * random;
-                ball.shotTo(shiftX, shiftZ2, high, false, weak);
+                ball.shotTo(shiftX, shiftZ2, high, false, overGoal);
                 stat_shots[(int)stick[hasBall].team]++;
                 if (!isTutor && !isSpace)
                 {
                     PlayRecordableAudioClip(audioClipCrowdExcite, Vector3.zero);
                 }
 
-                int passTo                      = (b == 1 ? 11 : 0);
-                getBall                         = passTo;
+                int keeper                      = (b == 1 ? 11 : 0);
+                getBall                         = keeper;
                 hadBall                         = hasBall;
                 hasBall                         = -1;
 
@@ -3748,8 +3748,8 @@ public class Game : Photon.MonoBehaviour
             }
             else
             {
-                float shift2HorX                = shift;
-                float shift2HorZ                = UnityEngine.Random.value * 0.75f;
+                float highDirX                  = shift;
+                float highDirZ                  = UnityEngine.Random.value * 0.75f;
                 if (HasCtrl(hasBall))
                 {
                     if (joypad.joy.x == 0)
@@ -3759,13 +3759,13 @@ public class Game : Photon.MonoBehaviour
                             joypad.joy          = new Vector2(shift, joypad.joy.y);
                         }
                     }
-                    shift2HorX                  = joypad.joy.x;
-                    shift2HorZ                  = joypad.joy.y;
+                    highDirX                    = joypad.joy.x;
+                    highDirZ                    = joypad.joy.y;
                 }
-                float shiftX2Hor                = stick[hasBall].pos3d.x + (shift2HorX) * BLOCKX * 5.5f;
-                float shiftZ2Hor                = stick[hasBall].pos3d.z + (shift2HorZ) * BLOCKZ * 5.5f;
+                float highToX                   = stick[hasBall].pos3d.x + (highDirX) * BLOCKX * 5.5f;
+                float highToZ                   = stick[hasBall].pos3d.z + (highDirZ) * BLOCKZ * 5.5f;
 
-                ball.passHigh(shiftX2Hor, shiftZ2Hor, high);
+                ball.passHigh(highToX, highToZ, high);
 
                 getBall                         = -1;
                 hadBall                         = hasBall;
@@ -3785,11 +3785,11 @@ public class Game : Photon.MonoBehaviour
             if (stick[hasBall].pos3d.x * shift > BLOCKX * 4
                 && Mathf.Abs(stick[hasBall].pos3d.z) > BLOCKZ * 3)
             {
-                bool up                         = (stick[hasBall].pos3d.z < 0
+                bool towardMiddle               = (stick[hasBall].pos3d.z < 0
                                                     && joypad.joy.y > 0.5f)
                                                     || (stick[hasBall].pos3d.z > 0
                                                     && joypad.joy.y < -0.5f);
-                if (!HasCtrl(hasBall) || up)
+                if (!HasCtrl(hasBall) || towardMiddle)
                 {
                     float bestDist              = 9999f;
                     for (int t = offset + 5; t <= offset + 10; t++)
@@ -3821,7 +3821,7 @@ public class Game : Photon.MonoBehaviour
                 {
                     if (t == who || !stick[t].active) continue;
 
-                    if (stick[hasBall].role == Role.Off || (int)stick[t].role >= (int)stick[hasBall].role || runAhead)
+                    if (stick[hasBall].role == Role.Off || stick[t].role >= stick[hasBall].role || runAhead)
                     {
                         if (stick[t].pos3d.x * shift >= wx)
                         {
@@ -3863,8 +3863,7 @@ public class Game : Photon.MonoBehaviour
 	        
             stick[hasBall].doPass();
 
-            float height                        = joypad.buttonPressTime / 0.666f;
-            float hcheck                        = Mathf.Min(0.75f, height * 0.75f);
+            float pressHeight                   = Mathf.Min(0.75f, (joypad.buttonPressTime / 0.666f) * 0.75f);
             if (checkPass != -1)
             {
                 float dist                      = dist2Sticks(hasBall, checkPass);
@@ -3883,7 +3882,7 @@ public class Game : Photon.MonoBehaviour
                 if (HasCtrl(hasBall) && !pp.autoRun)
                 {
                     random                      = 0.5f;
-                    high                        += hcheck;
+                    high                        += pressHeight;
                 }
                 else
                 {
@@ -3924,7 +3923,7 @@ public class Game : Photon.MonoBehaviour
                 {
                     shiftX                      = ball.x + (joypad.joy.x) * BLOCKX * 3;
                     shiftZ                      = ball.z + (joypad.joy.y) * BLOCKZ * 3;
-                    high                        += hcheck;
+                    high                        += pressHeight;
                 }
                 else
                 {
@@ -3985,17 +3984,16 @@ public class Game : Photon.MonoBehaviour
                 shiftZ                          = GOALZ * CCRANDOM_MINUS1_1();
             }
 
-            float z                             = shiftZ;
-            bool pass                           = CCRANDOM_0_1() * 1.2f < pref_offense[b];
-            ball.shotTo(shiftX, z, 1.2f, pass, false);
+            bool headedDown                     = CCRANDOM_0_1() * 1.2f < pref_offense[b];
+            ball.shotTo(shiftX, shiftZ, 1.2f, headedDown, false);
             stat_shots[(int)stick[who].team]++;
             if (!isTutor && !isSpace)
             {
                 PlayRecordableAudioClip(audioClipCrowdExcite, Vector3.zero);
             }
 
-            int passTo                          = (b == 1 ? 11 : 0);
-            getBall                             = passTo;
+            int keeper                          = (b == 1 ? 11 : 0);
+            getBall                             = keeper;
             hadBall                             = who;
             hasBall                             = -1;
 
@@ -4036,7 +4034,7 @@ public class Game : Photon.MonoBehaviour
         {
             float dist                          = 999f;
             int usePrev                         = -1;
-            for (int t = 0; t < 60; t += 5)
+            for (int t = 0; t < Ball.PREV_STEPS; t += 5)
             {
                 float d                         = distance(stick[getBall].pos3d.x,
                                                     stick[getBall].pos3d.z,
@@ -4076,11 +4074,11 @@ public class Game : Photon.MonoBehaviour
                 {
                     stick[getBall].runTo.Set(ball.preview[usePrev].x, 0f, ball.preview[usePrev].z);
                     stick[getBall].dontWalk     = true;
-                    float birdie                = 0.75f;
+                    float goalLineMargin        = 0.75f;
                     
                     stick[getBall].runTo.x      = Mathf.Clamp(stick[getBall].runTo.x,
-                                                    -HALFX + birdie,
-                                                    HALFX - birdie);
+                                                    -HALFX + goalLineMargin,
+                                                    HALFX - goalLineMargin);
                     stick[getBall].runTo.z      = Mathf.Clamp(stick[getBall].runTo.z,
                                                     -BLOCKZ,
                                                     BLOCKZ);
@@ -4240,7 +4238,7 @@ public class Game : Photon.MonoBehaviour
     void CheckGoalLine(int who)
     {
         int use                                 = -1;
-        for (int t = 0; t < 60; t += 5)
+        for (int t = 0; t < Ball.PREV_STEPS; t += 5)
         {
             if (Mathf.Abs(ball.preview[t].x) > HALFX && Mathf.Abs(ball.preview[t].z) < 5.0f*0.9f)
             {
@@ -4561,7 +4559,7 @@ public class Game : Photon.MonoBehaviour
         }
 
         float minDist                           = 999f;
-        int defend                              = -1;
+        int defender                            = -1;
 
         int offset                              = 0;
         if (stick[hasBall].team == Team.Team1)
@@ -4593,11 +4591,11 @@ public class Game : Photon.MonoBehaviour
             if (dist < minDist)
             {
                 minDist                         = dist;
-                defend                          = t;
+                defender                        = t;
             }
         }
 
-        if (defend == -1)
+        if (defender == -1)
         {
             minDist                             = 999f;
             for (int t = offset + from; t < offset + 11; t++)
@@ -4607,12 +4605,12 @@ public class Game : Photon.MonoBehaviour
                 if (dist <= minDist)
                 {
                     minDist                     = dist;
-                    defend                      = t;
+                    defender                    = t;
                 }
             }
         }
 
-        if (HasCtrl(defend))
+        if (HasCtrl(defender))
         {
             if (!joypad.ButtonPush(1, false, Team.NotSet) && !pp.autoRun)
             {
@@ -4625,19 +4623,19 @@ public class Game : Photon.MonoBehaviour
         }
         else
         {
-            if (defend == -1)
+            if (defender == -1)
             {
                 return;
             }
 
-            if (stick[defend].defend == 0f)
+            if (stick[defender].defend == 0f)
             {
                 for (int t = 0; t < 22; t++)
                 {
                     stick[t].defend             = 0f;
                 }
 
-                if (stick[defend].role != Role.Goal)
+                if (stick[defender].role != Role.Goal)
                 {
                     if (
                         (pp.level == 0 && timeBall < 5f) ||
@@ -4646,7 +4644,7 @@ public class Game : Photon.MonoBehaviour
                         return;
                     }
 
-                    if (CCRANDOM_0_1() * 1.5f > pref_defense[(int)stick[defend].team])
+                    if (CCRANDOM_0_1() * 1.5f > pref_defense[(int)stick[defender].team])
                     {
                         return;
                     }
@@ -4654,36 +4652,36 @@ public class Game : Photon.MonoBehaviour
             }
         }
 
-        stick[defend].defend                    += (pp.level == 3 ? 2f : 1f) * deltaTime;
+        stick[defender].defend                  += (pp.level == 3 ? 2f : 1f) * deltaTime;
 
         if ( pp.level == 3)
         {
-            stick[defend].dontWalk              = true;
+            stick[defender].dontWalk            = true;
         }
-        if ( pp.level >= 2 && stick[defend].role == Role.Mid)
+        if ( pp.level >= 2 && stick[defender].role == Role.Mid)
         {
-            stick[defend].defend                += deltaTime;
+            stick[defender].defend              += deltaTime;
         }
-        else if ( pp.level >= 2 && stick[defend].role == Role.Def)
+        else if ( pp.level >= 2 && stick[defender].role == Role.Def)
         {
-            stick[defend].defend                += deltaTime;
-            stick[defend].dontWalk              = true;
+            stick[defender].defend              += deltaTime;
+            stick[defender].dontWalk            = true;
         }
 
         // The press point moves in by the fraction defend / 2.5, floored at 0.01 so the defender
         // stays just in front of the holder.
-        float wanne                             = 1f - stick[defend].defend / 2.5f;
-        if (wanne < 0.01f)
+        float gapFraction                       = 1f - stick[defender].defend / 2.5f;
+        if (gapFraction < 0.01f)
         {
-            wanne                               = 0.01f;
+            gapFraction                         = 0.01f;
         }
 
         float wx                                = Mathf.Clamp(
-                                                    (stick[hasBall].pos3d.x + (5 * shift) * wanne),
+                                                    (stick[hasBall].pos3d.x + (5 * shift) * gapFraction),
                                                     -(HALFX - 2.25f),
                                                     (HALFX - 2.25f));
 
-        stick[defend].runTo.Set(wx, 0f, stick[hasBall].pos3d.z * 0.98f);
+        stick[defender].runTo.Set(wx, 0f, stick[hasBall].pos3d.z * 0.98f);
     }
     #endregion
     #region Intro
@@ -4964,9 +4962,9 @@ public class Game : Photon.MonoBehaviour
         skillBalls[0]                        = ball;
         for (int i = 1; i < 3; i++)
         {
-            skillBalls[i]                     = (Ball)Instantiate(ball);
-            skillBalls[i].shadow1             = (Transform)Instantiate(ball.shadow1);
-            skillBalls[i].shadow2             = (Transform)Instantiate(ball.shadow2);
+            skillBalls[i]                     = Instantiate(ball);
+            skillBalls[i].shadow1             = Instantiate(ball.shadow1);
+            skillBalls[i].shadow2             = Instantiate(ball.shadow2);
         }
 
         setNextLevel(skillgame);
@@ -5058,28 +5056,28 @@ public class Game : Photon.MonoBehaviour
             if (skillgameBallPositions[skillgameBall] == null)
             {
                 // Timepenalty
-                int penalty                     = 0;
+                int penaltySeconds              = 0;
 
                 if(!skillgameGoal[0])
                 {
-                    penalty                     += 5;
+                    penaltySeconds              += 5;
                 }
 
                 if (!skillgameGoal[1])
                 {
-                    penalty                     += 5;
+                    penaltySeconds              += 5;
                 }
 
                 if (!skillgameGoal[2])
                 {
-                    penalty                     += 5;
+                    penaltySeconds              += 5;
                 }
 
-                if(penalty > 0)
+                if(penaltySeconds > 0)
                 {
-                    time                        += penalty * 60f;
+                    time                        += penaltySeconds * 60f;
                     hud.warningText.gameObject.SetActive(true);
-                    hud.warningText.text        = "+" + penalty + " Seconds Penalty";
+                    hud.warningText.text        = "+" + penaltySeconds + " Seconds Penalty";
                 }
 
                 skillgame.gameObject.SetActive(false);
@@ -5153,15 +5151,14 @@ public class Game : Photon.MonoBehaviour
     {
         float gameTime                          = Game.time / 60f;
         int timeAsInt                           = (int)(gameTime * 100f);
-        gameTime                                = (float)timeAsInt / 100f;
+        gameTime                                = timeAsInt / 100f;
         return string.Format("{0:0.00}", gameTime);
     }
 
     public int getTimeAsInt()
     {
         float gameTime                          = Game.time / 60f;
-        int timeAsInt                           = (int)(gameTime * 100f);
-        return timeAsInt;
+        return (int)(gameTime * 100f);
     }
 
     #region Util
@@ -5260,7 +5257,7 @@ public class Game : Photon.MonoBehaviour
 
     float CC_DEGREES_TO_RADIANS(float deg)
     {
-        return deg * 0.01745329252f;
+        return deg * Mathf.Deg2Rad;
     }
     #endregion
 
@@ -5272,16 +5269,16 @@ public class Game : Photon.MonoBehaviour
     public static void Log(string txt)
     {
         // test more then 20 lines
-        int keyword                             = 0;
+        int lineCount                           = 0;
         logText                                 = logText + txt + "\n";
-        int des                                 = 0;
-        while (des != -1)
+        int newlineIndex                        = 0;
+        while (newlineIndex != -1)
         {
-            des                                 = logText.IndexOf('\n', des + 1);
-            if (des != -1)
-                keyword++;
+            newlineIndex                        = logText.IndexOf('\n', newlineIndex + 1);
+            if (newlineIndex != -1)
+                lineCount++;
         }
-        if (keyword > 20)
+        if (lineCount > 20)
         {
             logText                             = logText.Substring(logText.IndexOf('\n') + 1);
         }
@@ -5502,9 +5499,8 @@ public class Game : Photon.MonoBehaviour
 
     public static float angleDiff(Stick stick, float point1x, float point1y, float point2x, float point2y)
     {
-        float diff                              = Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z),
-                                                    new Vector2(point2x - stick.pos3d.x, point2y - stick.pos3d.z));
-        return diff;
+        return Vector2.Angle(new Vector2(point1x - stick.pos3d.x, point1y - stick.pos3d.z),
+                             new Vector2(point2x - stick.pos3d.x, point2y - stick.pos3d.z));
     }
     #endregion
 
