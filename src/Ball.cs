@@ -195,12 +195,12 @@ public class Ball : MonoBehaviour {
 
 			transform.position = fixedPos;
 
-			float xxPrev = fixedPos.x - pos3dPrev.x;
-			float zzPrev = fixedPos.z - pos3dPrev.z;
-			dir = new Vector3(xxPrev, 0, zzPrev);
+			float moveX = fixedPos.x - pos3dPrev.x;
+			float moveZ = fixedPos.z - pos3dPrev.z;
+			dir = new Vector3(moveX, 0, moveZ);
 			dir.Normalize();
 			// Rolls the ball visually by how far the hold point moved since the last step.
-			transform.Rotate(zzPrev * 150, 0, -xxPrev * 150);
+			transform.Rotate(moveZ * 150, 0, -moveX * 150);
 		} else {
 			if (rigid_.isKinematic) rigid_.isKinematic = false;
 
@@ -220,10 +220,10 @@ public class Ball : MonoBehaviour {
 		shadow2.rotation = shadowRot2;
 
 		// speed check
-		Vector2 trailFilter = new Vector2(rigid_.velocity.x, rigid_.velocity.z);
+		Vector2 horizontalVelocity = new Vector2(rigid_.velocity.x, rigid_.velocity.z);
 		// Horizontal speed only. Vertical motion does not count toward the hard-shot colour or the
 		// trail alpha.
-		speed = trailFilter.magnitude;
+		speed = horizontalVelocity.magnitude;
 		if (speed > HardShot)
 			trailTargetColor = new Color(0.9f, 0.3f, 0.3f);
 		else

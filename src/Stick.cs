@@ -47,14 +47,14 @@ public class Stick : MonoBehaviour {
 			animator.enabled = false;
 
 			TeamDefinition td = null;
-			int specifyColor = 0;
+			int colorIndex = 0;
 			PlayerProfile playerProfile = GameEngineSingleton<PlayerProfile>.Instance;
 			if (team == Game.Team.Team1) {
 				td = playerProfile.selectedTeam1;
-				specifyColor = playerProfile.teamColors[0];
+				colorIndex = playerProfile.teamColors[0];
 			} else {
 				td = playerProfile.selectedTeam2;
-				specifyColor = playerProfile.teamColors[1];
+				colorIndex = playerProfile.teamColors[1];
 			}
 
 			// animation type
@@ -96,20 +96,20 @@ public class Stick : MonoBehaviour {
 
 			// change color 
 			Color pants = Color.black, shirt = Color.black, socks = Color.black;
-			if (specifyColor == 0) {
+			if (colorIndex == 0) {
 				pants = td.colPants1;
 				shirt = td.colShirt1;
 				socks = td.colSocks1;					
 			}
-			else if (specifyColor == 1) {
+			else if (colorIndex == 1) {
 				pants = td.colPants2;
 				shirt = td.colShirt2;
 				socks = td.colSocks2;					
 			}
-			else if (specifyColor == 2) {
+			else if (colorIndex == 2) {
 				td.CalcAlternativeColor1(out pants, out shirt, out socks);
 			}
-			else if (specifyColor == 3) {
+			else if (colorIndex == 3) {
 				td.CalcAlternativeColor2(out pants, out shirt, out socks);
 			}
 			ChangeCharacterColor.SetColor(animatedCharacter, pants, shirt, socks, role == Game.Role.Goal);
@@ -261,8 +261,8 @@ public class Stick : MonoBehaviour {
 	public void Player() {
 		
 		// remove every boundaries outside field
-        pos3d.x = Mathf.Clamp(pos3d.x, -53f, 53f);
-        runTo.x = Mathf.Clamp(runTo.x, -53f, 53f);
+        pos3d.x = Mathf.Clamp(pos3d.x, -Game.MAXX, Game.MAXX);
+        runTo.x = Mathf.Clamp(runTo.x, -Game.MAXX, Game.MAXX);
         if (role == Game.Role.Goal) {
             // A goalkeeper's target is kept further in: 53 - 7.32 - 1.355 = 44.325.
             runTo.x = Mathf.Clamp(runTo.x, -44.325f, 44.325f);		// (53-7.32-1.355)
@@ -270,8 +270,8 @@ public class Stick : MonoBehaviour {
 		// The depth clamp applies only between the start and the end of a match, so players can
 		// stand off the pitch outside play.
 		if (game.start != 0 && game.end == 0) {
-            pos3d.z = Mathf.Clamp(pos3d.z , -31f, 31f);
-            runTo.z = Mathf.Clamp(runTo.z , -31f, 31f);
+            pos3d.z = Mathf.Clamp(pos3d.z , -Game.MAXZ, Game.MAXZ);
+            runTo.z = Mathf.Clamp(runTo.z , -Game.MAXZ, Game.MAXZ);
         }
 	}
 	
@@ -295,9 +295,9 @@ public class Stick : MonoBehaviour {
 				GetComponent<Rigidbody>().velocity = new Vector3(runDir.x * 10, 0, runDir.y * 10);
 
 				// if I have the ball: update target!
-				bool fakeBall = game.HasCtrl(this.KI, true);
+				bool hasControl = game.HasCtrl(this.KI, true);
 				// update so player stops at hit!
-				if (fakeBall) {
+				if (hasControl) {
 					// player is allowed to update runTo, as the joystick IS pressed
 					if (joypad.joy.x == 0f) {
 						// With the player in control and the stick released, the target is set to
@@ -388,18 +388,18 @@ public class Stick : MonoBehaviour {
         PlayerProfile playerProfile = GameEngineSingleton<PlayerProfile>.Instance;
 
 		// draw arrow
-        bool fakeBall = game.HasCtrl(this.KI, true);
+        bool hasControl = game.HasCtrl(this.KI, true);
 		spriteRendererControl.enabled =
 				!playerProfile.demo &&
 				!playerProfile.autoRun &&
 				game.endMatch == 0 && game.goal == 0 &&
-				(fakeBall || this.KI == game.passTarget);
+				(hasControl || this.KI == game.passTarget);
 		// The direction arrow is shown only for the player currently in control; the pass target
 		// gets the marker alone.
-		spriteRendererArrow.enabled = spriteRendererControl.enabled && fakeBall;
+		spriteRendererArrow.enabled = spriteRendererControl.enabled && hasControl;
 
         // override color if many players
-        if (playerProfile.players > 1 && fakeBall) {
+        if (playerProfile.players > 1 && hasControl) {
 	       	if (joypad.currentJoypad == 0) {
 				spriteRendererArrow.color = Color.red;
 				spriteRendererControl.color = Color.red;
@@ -464,7 +464,7 @@ public class Stick : MonoBehaviour {
 			
 			// scale
 			arrow.localScale = new Vector3( 
-			    scaleArrow.x - Mathf.Abs(Mathf.Sin(xRot*0.017453292f) * 2.5f) + size,     // width: min by dir, but add red bonus!
+			    scaleArrow.x - Mathf.Abs(Mathf.Sin(xRot*Mathf.Deg2Rad) * 2.5f) + size,     // width: min by dir, but add red bonus!
 			    scaleArrow.y - size,     // height: min by red
 			    1
 			    );
@@ -905,9 +905,8 @@ public class Stick : MonoBehaviour {
 	}
 	
 	public bool canRun() {
-		bool isActive = true;
 		// A player can only run while no action counter is set and active is true.
-		return faint == 0 && standup == 0 && receive == 0 && jump == 0 && pass == 0 && kick == 0 && trip == 0 && slide == 0 && goaljump == 0 && active == isActive;
+		return faint == 0 && standup == 0 && receive == 0 && jump == 0 && pass == 0 && kick == 0 && trip == 0 && slide == 0 && goaljump == 0 && active;
 	}
 	
 	public void doStand()
@@ -1005,27 +1004,27 @@ public class Stick : MonoBehaviour {
 		if (!animator.enabled) {
 			
 			// Get character's up
-			Quaternion quatikom;
+			Quaternion standUpRotation;
 			// Whether the pelvis faces up or down picks the back or front stand-up animation and
 			// the facing derived from it.
 			if (animatedCharacter.bodyPelvis.transform.forward.y >= 0) {				// it's face up!
 				Vector3 up = -animatedCharacter.bodyPelvis.transform.up;
 				up.y = 0; // complete remove forces!
-				quatikom = Quaternion.LookRotation(up, Vector3.up);
+				standUpRotation = Quaternion.LookRotation(up, Vector3.up);
 				SetAnimationState(AnimationState.StandUp, 1);
 			} else {																	// it's face down!
 				Vector3 up = animatedCharacter.bodyPelvis.transform.up;
 				up.y = 0; // complete remove forces!
-				quatikom = Quaternion.LookRotation(up, Vector3.up);
+				standUpRotation = Quaternion.LookRotation(up, Vector3.up);
 				SetAnimationState(AnimationState.StandUp, 0);
 			}
-			animatedCharacter.transform.rotation = quatikom;
+			animatedCharacter.transform.rotation = standUpRotation;
 	
 			// set correct position
 			transform.position = pos3d;
 			// Stores the yaw minus the 90-degree model offset, so that Rotations does not turn the
 			// body after standing.
-			rot3d = rot3dnow = quatikom.eulerAngles.y - 90;
+			rot3d = rot3dnow = standUpRotation.eulerAngles.y - 90;
 	
 			// anti jitter!
 			animatedCharacter.EnableAnimation();
@@ -1096,19 +1095,19 @@ public class Stick : MonoBehaviour {
 			goaljumpHeight = Mathf.Min(2.25f, ball.y);	// [0.0f, 2.25f]
 		}
 		
-		int dansuitaikusouMirror = 0;
+		int mirrorBodyBlock = 0;
 		
 		// to left inside
 		if(pos3d.x < 0 && runTo.z > pos3d.z) {
-			dansuitaikusouMirror = 1;
+			mirrorBodyBlock = 1;
 		}
 
 		// to right inside
 		if(pos3d.x > 0 && runTo.z < pos3d.z) {
-			dansuitaikusouMirror = 1;
+			mirrorBodyBlock = 1;
 		}
 		
-		SetAnimationState(AnimationState.BodyBlock, dansuitaikusouMirror);
+		SetAnimationState(AnimationState.BodyBlock, mirrorBodyBlock);
 	}
 	
 	public void doReceive(bool dojump) {
