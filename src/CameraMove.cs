@@ -90,7 +90,7 @@ public class CameraMove : MonoBehaviour {
 
 			// The target tracks 90 % of x and 60 % of z, and rises by 30 % of the ball's height.
 			diff = new Vector3 (x*0.9f,camY+(y*0.3f),camZ+follow.transform.position.z*0.6f) - 
-				new Vector3 (transform.position.x,transform.position.y,transform.position.z);
+				transform.position;
 
 			diff.x += shiftX;
 

@@ -70,16 +70,12 @@ public class Hud : MonoBehaviour
         // one line.
         string team1 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam1.nameShort.Replace(' ', '\n').Replace('_', ' ');
         string team2 = GameEngineSingleton<PlayerProfile>.Instance.selectedTeam2.nameShort.Replace(' ', '\n').Replace('_', ' ');
-        Text videoDisplayName = GameObject.Find("Name (1)").GetComponent<Text>();
-        Text videoDisplayName2 = GameObject.Find("Name (2)").GetComponent<Text>();
-        Color colorDisplayBallName1 = Color.white;
-        Color colorDisplayBallName2 = Color.white;
-        videoDisplayName.text = team1;
-        videoDisplayName2.text = team2;
-        colorDisplayBallName1 = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(0);
-        teamColor1.color = colorDisplayBallName1;
-        colorDisplayBallName2 = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(1);
-        teamColor2.color = colorDisplayBallName2;
+        Text labelName1 = GameObject.Find("Name (1)").GetComponent<Text>();
+        Text labelName2 = GameObject.Find("Name (2)").GetComponent<Text>();
+        labelName1.text = team1;
+        labelName2.text = team2;
+        teamColor1.color = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(0);
+        teamColor2.color = GameEngineSingleton<PlayerProfile>.Instance.GetTeamColor(1);
 
         this.score = new Text[2];
         for (int i = 1; i <= 2; i++)
@@ -113,8 +109,8 @@ public class Hud : MonoBehaviour
         {
             // Skill game layout: the headings become GOALS/TIME, the first score is centred where
             // the separator was, and the second score is hidden.
-            videoDisplayName.text = "GOALS";
-            videoDisplayName2.text = "TIME";
+            labelName1.text = "GOALS";
+            labelName2.text = "TIME";
 
             this.seperator = GameObject.Find("Seperator");
             this.seperator.SetActive(false);
@@ -171,38 +167,37 @@ public class Hud : MonoBehaviour
             this.labelPartyPlayerScore[GameEngineSingleton<PlayerProfile>.Instance.partyPlayer.index].text = rankString;
         }
 
-        for (int cs = 1; cs <= 2; cs++)
+        for (int i = 1; i <= 2; i++)
         {
             // stat_score is indexed by team, 1 and 2.
-            this.score[cs - 1].text = game.stat_score[cs].ToString();
+            this.score[i - 1].text = game.stat_score[i].ToString();
         }
         if (GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition.gameMode != GameMode.Skillgame)
         {
             // Game.time is shown as time / 3600 ":" (time % 3600) / 60. For example, 5430 gives
             // "1:30", or "1:30 +2" when timeAdd is 2.
-            int gameHours = (int)Game.time / 3600;
-            int gameMinutes = ((int)Game.time) % 3600 / 60;
+            int minutes = (int)Game.time / 3600;
+            int seconds = ((int)Game.time) % 3600 / 60;
             if (game.timeAdd == 0)
             {                
-                this.time.text = string.Format("{0}:{1:00}", gameHours, gameMinutes);
+                this.time.text = string.Format("{0}:{1:00}", minutes, seconds);
             }
             else
             {
-                this.time.text = string.Format("{0}:{1:00} +{2}", gameHours, gameMinutes, game.timeAdd);
+                this.time.text = string.Format("{0}:{1:00} +{2}", minutes, seconds, game.timeAdd);
             }
         }
         else
         {
-            float min = Game.time / 60.0f;
             this.time.text = game.getTimeAsString();
         }
         if (!GameEngineSingleton<PlayerProfile>.Instance.demo)
         {
-            Stick ball = game.HasBall();           
+            Stick ballHolder = game.HasBall();           
             // If no one has the ball, the buttons keep their previous sprites.
-            if (ball != null)
+            if (ballHolder != null)
             {
-                if (ball.team == Game.Team.Team1)
+                if (ballHolder.team == Game.Team.Team1)
                 {
                     button1.sprite = buttonPass;
                     button2.sprite = buttonShoot;
@@ -290,7 +285,7 @@ public class Hud : MonoBehaviour
             (menuManager.CurrentMenu != this.menuRecord) &&
             (menuManager.CurrentMenu != this.menuSkillgame))
         {
-            menuPause.location = setNoLocation ? (string)null : "MenuPause";
+            menuPause.location = setNoLocation ? null : "MenuPause";
             menuManager.ShowMenu(this.menuPause, false, -1f);
         }
     }
@@ -363,7 +358,7 @@ public class Hud : MonoBehaviour
         // Each tip shows at most once for this Hud instance.
         if (this.shownInfo == null)
         {
-            this.shownInfo = new bool[5];
+            this.shownInfo = new bool[(int)TutorInfo.end];
         }
         if (this.shownInfo[(int)info] != true)
         {
@@ -428,20 +423,20 @@ public class Hud : MonoBehaviour
             return;
 
         Debug.Log("controller: " + GameEngineSingleton<GameEngineInput>.Instance.GetControllerName());
-        string cn = GameEngineSingleton<GameEngineInput>.Instance.GetControllerName();
-        if (cn.Contains("XInput"))
+        string controllerName = GameEngineSingleton<GameEngineInput>.Instance.GetControllerName();
+        if (controllerName.Contains("XInput"))
         {
             imageTutorController.sprite = controllerSpriteXBOX;
         }
-        else if (cn.Contains("Shield"))
+        else if (controllerName.Contains("Shield"))
         {
             imageTutorController.sprite = controllerSpriteSHIELD;
         }
-        else if (cn.Contains("Dualshock") || cn.Contains("Playstation"))
+        else if (controllerName.Contains("Dualshock") || controllerName.Contains("Playstation"))
         {
             imageTutorController.sprite = controllerSpritePS;
         }
-        else if (cn.Contains("Xbox One"))
+        else if (controllerName.Contains("Xbox One"))
         {
             imageTutorController.sprite = controllerSpriteXBOXONE;
         }
@@ -477,7 +472,7 @@ public class Hud : MonoBehaviour
                 yield return null;
             }
         }
-        DialogTutor dialog = (DialogTutor)Instantiate(prefabTutorDialog.gameObject).GetComponent<DialogTutor>();
+        DialogTutor dialog = Instantiate(prefabTutorDialog.gameObject).GetComponent<DialogTutor>();
         dialog.labelButtonLeft.text = "OK";
         dialog.labelHeader.text = _title;
         dialog.labelTitle.text = _info;

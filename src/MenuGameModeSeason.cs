@@ -217,20 +217,20 @@ public class MenuGameModeSeason : Menu {
                 // the sort returning teams grouped in blocks of four.
                 if (cout++ % 4 == 0)
                 {
-                    PanelRoundTableEntry teamEntry2 = Instantiate(prefabRoundTableEntry.gameObject).GetComponent<PanelRoundTableEntry>();
-                    teamEntry2.GetComponent<Image>().sprite = null;
-                    teamEntry2.GetComponent<LayoutElement>().minHeight = 30;
-                    teamEntry2.GetComponent<LayoutElement>().preferredHeight = 30;
-                    teamEntry2.imageLogo.enabled = false;
-                    teamEntry2.labelTeam.text = "GROUP "+ (groupId++);
-                    teamEntry2.labelGames.text = string.Empty;
-                    teamEntry2.labelWin.text = string.Empty;
-                    teamEntry2.labelLoss.text = string.Empty;
-                    teamEntry2.labelDraw.text = string.Empty;
-                    teamEntry2.labelPoints.text = string.Empty;
-                    teamEntry2.transform.SetParent(panelRoundTableContent, false);
+                    PanelRoundTableEntry groupHeaderEntry = Instantiate(prefabRoundTableEntry.gameObject).GetComponent<PanelRoundTableEntry>();
+                    groupHeaderEntry.GetComponent<Image>().sprite = null;
+                    groupHeaderEntry.GetComponent<LayoutElement>().minHeight = 30;
+                    groupHeaderEntry.GetComponent<LayoutElement>().preferredHeight = 30;
+                    groupHeaderEntry.imageLogo.enabled = false;
+                    groupHeaderEntry.labelTeam.text = "GROUP "+ (groupId++);
+                    groupHeaderEntry.labelGames.text = string.Empty;
+                    groupHeaderEntry.labelWin.text = string.Empty;
+                    groupHeaderEntry.labelLoss.text = string.Empty;
+                    groupHeaderEntry.labelDraw.text = string.Empty;
+                    groupHeaderEntry.labelPoints.text = string.Empty;
+                    groupHeaderEntry.transform.SetParent(panelRoundTableContent, false);
 
-                    teamEntry2.imageRank.enabled = false;
+                    groupHeaderEntry.imageRank.enabled = false;
 
                     rank = 1;
                 }
@@ -289,7 +289,7 @@ public class MenuGameModeSeason : Menu {
         TeamDefinition teamR = null;
         int scoreL = 0;
         int scoreR = 0;
-        string sortedTeams = string.Empty;
+        string matchScores = string.Empty;
         SeasonManager sm = GameEngineSingleton<SeasonManager>.Instance;
 
         // Node count per knockout column, read left to right: 4, 2, 1 on one side, a single middle
@@ -317,7 +317,7 @@ public class MenuGameModeSeason : Menu {
                 if (inKOPhase)
                 {
                     sm.loadSeasonKO(selectedSeason, col, row, out teamL, out teamR, out scoreL, out scoreR);
-                    sortedTeams = sm.loadSeasonKOscores(selectedSeason, col, row);
+                    matchScores = sm.loadSeasonKOscores(selectedSeason, col, row);
                 }
                 node.logoTeamLeft.enabled = false;
                 node.labelTeamLeft.enabled = false;
@@ -356,11 +356,11 @@ public class MenuGameModeSeason : Menu {
                 }
                 else if (selectedSeason.KoBestof == 1)
                 {
-                    node.labelScore.text = string.Empty + sortedTeams;
+                    node.labelScore.text = string.Empty + matchScores;
                 }
                 else
                 {
-                    node.labelScore.text = string.Empty + scoreL + " : " + scoreR + "(" + sortedTeams + ")";
+                    node.labelScore.text = string.Empty + scoreL + " : " + scoreR + "(" + matchScores + ")";
                 }
 
                 // Highlight team.

@@ -43,7 +43,7 @@ public class MenuPause : Menu
 		for (int i = 1; i <= 2; i++) {
 			goals [i - 1].text = "" + game.stat_score [i];
 			if (ballTicks > 0f) {
-				float ball = (float)game.stat_ball [i];
+				float ball = game.stat_ball [i];
 				float barpos = ball / ballTicks * 100f + 0.5f;
 				possession [i - 1].text = "" + (int)barpos + "%";
 			} else
@@ -51,7 +51,7 @@ public class MenuPause : Menu
 			shots [i - 1].text = "" + game.stat_shots [i];
 			passes [i - 1].text = "" + game.stat_passes [i];
 			if (game.stat_passes [i] > 0)
-				passesCompleted [i - 1].text = "" + (int)(100f / (float)game.stat_passes [i] * game.stat_passok [i]) + "%";
+				passesCompleted [i - 1].text = "" + (int)(100f / game.stat_passes [i] * game.stat_passok [i]) + "%";
 			else
 				passesCompleted [i - 1].text = "0%";
 			corners [i - 1].text = "" + game.stat_corner [i];

@@ -39,15 +39,15 @@ public class MenuRecord : Menu
 		UpdateButtonState ();
 		recorder.PlaybackNormalize ();
 		sliderPosition.maxValue = recorder.PlaybackSize ();
-		float length = recorder.PlaybackGameTime (0);
+		float gameTime = recorder.PlaybackGameTime (0);
 		// Game time is divided by 3600 for minutes and by 60 for seconds. For example 7380 gives
 		// 2:03.
-		int min = (int)length / 3600;
-		int sec = ((int)length % 3600) / 60;
+		int min = (int)gameTime / 3600;
+		int sec = ((int)gameTime % 3600) / 60;
 		labelTimeStart.text = string.Format ("{0}:{1:00}", min, sec);
-		length = recorder.PlaybackGameTime (recorder.PlaybackSize ());
-		min = (int)length / 3600;
-		sec = ((int)length % 3600) / 60;
+		gameTime = recorder.PlaybackGameTime (recorder.PlaybackSize ());
+		min = (int)gameTime / 3600;
+		sec = ((int)gameTime % 3600) / 60;
 		labelTimeEnd.text = string.Format ("{0}:{1:00}", min, sec);
 		PlaybackSeek (0f);
 		game.joypad.UpdateControls ();
