@@ -11,7 +11,7 @@ public class FlagWave : MonoBehaviour {
 	void Start () {
 		org = transform.localRotation.eulerAngles;
 		// Degrees to radians.
-		start = startAngle *0.017453292f; // (2*Math.PI)/360
+		start = startAngle * Mathf.Deg2Rad;
 	}
 	
 	// Update is called once per frame

@@ -93,17 +93,17 @@ public class Glitter : MonoBehaviour
     }
 
     /// <summary>
-    /// Places the piece at a random x in [minX, maxX] and at height actY, then rolls colour, speeds
-    /// and size. It must be called after SetActive(true).
+    /// Places the piece at a random x in [minX, maxX] and at height activationY, then rolls colour,
+    /// speeds and size. It must be called after SetActive(true).
     /// </summary>
-    public void Activate(float minX, float maxX, float actY, float deacY)
+    public void Activate(float minX, float maxX, float activationY, float deactivationY)
     {
         float xpos = UnityEngine.Random.Range(minX, maxX);
 
-        this.transform.position = new Vector3(xpos, actY);
+        this.transform.position = new Vector3(xpos, activationY);
 
 
-        UnityEngine.UI.Image s = this.GetComponent<UnityEngine.UI.Image>();
+        UnityEngine.UI.Image image = this.GetComponent<UnityEngine.UI.Image>();
 
         // The int overload of Range excludes the max, giving 0..2, so one of the three colours is
         // always chosen.
@@ -112,24 +112,24 @@ public class Glitter : MonoBehaviour
         switch (cr)
         {
             case 0:
-                s.color = new Color32(255, 0, 0, 222);
+                image.color = new Color32(255, 0, 0, 222);
                 break;
 
             case 1:
-                s.color = new Color32(50, 50, 255, 222);
+                image.color = new Color32(50, 50, 255, 222);
                 break;
 
             case 2:
-                s.color = new Color32(255, 255, 255, 222);
+                image.color = new Color32(255, 255, 255, 222);
                 break;
 
             default:
                 break;
         }
 
-        // The speed factor is derived from actY, so the same emitter gives different speeds on
-        // different canvas heights.
-        float factor = GameEngineMath.ScaleValueWithSource(actY, 320f, 640, 0.5f, 1);
+        // The speed factor is derived from activationY, so the same emitter gives different speeds
+        // on different canvas heights.
+        float factor = GameEngineMath.ScaleValueWithSource(activationY, 320f, 640, 0.5f, 1);
 
         this.rotationChange = UnityEngine.Random.Range(-60, 60);
         // The value is negative so the piece falls, at 170 to 220 units per second before the
@@ -145,7 +145,7 @@ public class Glitter : MonoBehaviour
         // Gives 0.12 to 0.22 scale units per frame. For example, 6 * 0.02 = 0.12.
         this.scaleSpeed = Random.Range(6f, 11f) * 0.02f;
 
-        this.deactivationY = deacY;
+        this.deactivationY = deactivationY;
         this.sideX = maxX;
     }
 

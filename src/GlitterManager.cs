@@ -43,9 +43,9 @@ public class GlitterManager : MonoBehaviour
             // 0.033 s frame gives 3 rolls and carries 0.003 s over.
             collectedDeltaTime += Time.deltaTime;
 
-            int start = (int)(collectedDeltaTime / this.activationDelta);
+            int rolls = (int)(collectedDeltaTime / this.activationDelta);
 
-            for (int i = 0; i < start; i++)
+            for (int i = 0; i < rolls; i++)
             {
                 if (Random.Range(0, 100) < this.glitterChance)
                 {
@@ -112,7 +112,7 @@ public class GlitterManager : MonoBehaviour
     {
         for (int i = 0; i < MAX_CNT_GLITTER; i++)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(prefabGlitter);
+            GameObject go = GameObject.Instantiate(prefabGlitter);
             this.glitters.Add(go);
             go.transform.SetParent(this.gameObject.transform);
         }

@@ -461,7 +461,7 @@ public class MenuGameModePartyMode : Menu {
 	public void OnResetClicked() {
 		GameEngineSingleton<GameEngineAudio>.Instance.Click(false);
 		// The dialog is a fresh instance each time, and confirming calls OnResetConfirm.
-		Dialog dlg = ((GameObject)GameObject.Instantiate(prefabDialog.gameObject)).GetComponent<Dialog>();
+		Dialog dlg = GameObject.Instantiate(prefabDialog.gameObject).GetComponent<Dialog>();
 		dlg.labelHeader.text = "RESET STATS";
 		dlg.labelButtonLeft.text = "Cancel";
 		dlg.labelButtonRight.text = "Reset";

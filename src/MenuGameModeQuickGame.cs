@@ -437,12 +437,12 @@ public class MenuGameModeQuickGame : Menu
     }
 
     /// <summary>
-    /// A null transform means no page is centered, for example on an empty panel; the background
+    /// A null selectedPage means no page is centered, for example on an empty panel; the background
     /// then covers the team area and Next is turned off.
     /// </summary>
-    public void OnLeftTeamChanged(int index, Transform transform)
+    public void OnLeftTeamChanged(int index, Transform selectedPage)
     {
-        if (transform == null)
+        if (selectedPage == null)
         {
             leftTeamSelected = null;
 
@@ -450,7 +450,7 @@ public class MenuGameModeQuickGame : Menu
         }
         else
         {
-            PanelTeamNode teamNode = transform.GetComponent<PanelTeamNode>();
+            PanelTeamNode teamNode = selectedPage.GetComponent<PanelTeamNode>();
 
             leftTeamSelected = teamNode.teamDefinition;
 
@@ -460,9 +460,9 @@ public class MenuGameModeQuickGame : Menu
         VerifySelection();
     }
 
-    public void OnRightTeamChanged(int index, Transform transform)
+    public void OnRightTeamChanged(int index, Transform selectedPage)
     {
-        if (transform == null)
+        if (selectedPage == null)
         {
             rightTeamSelected = null;
 
@@ -470,7 +470,7 @@ public class MenuGameModeQuickGame : Menu
         }
         else
         {
-            PanelTeamNode teamNode = transform.GetComponent<PanelTeamNode>();
+            PanelTeamNode teamNode = selectedPage.GetComponent<PanelTeamNode>();
 
             rightTeamSelected = teamNode.teamDefinition;
 

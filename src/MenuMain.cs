@@ -69,16 +69,16 @@ public class MenuMain : Menu
 
 		// A match sets returnToMenuAfterGame to a menu name. When a name in backToMenus matches,
 		// that menu opens in place of this one.
-		PlayerProfile plr = GameEngineSingleton<PlayerProfile>.Instance;
-		if(plr.returnToMenuAfterGame != string.Empty)
+		PlayerProfile playerProfile = GameEngineSingleton<PlayerProfile>.Instance;
+		if(playerProfile.returnToMenuAfterGame != string.Empty)
 		{
 			foreach(var menu in backToMenus)
 			{
-				if(menu.name == plr.returnToMenuAfterGame)
+				if(menu.name == playerProfile.returnToMenuAfterGame)
 				{
 					// Cleared before switching so the next show of this menu does not redirect
 					// again.
-					plr.returnToMenuAfterGame = null;
+					playerProfile.returnToMenuAfterGame = null;
 					background.backgroundMain.gameObject.SetActive(false);
 					background.background.gameObject.SetActive(true);
 					
@@ -90,7 +90,7 @@ public class MenuMain : Menu
 			}
 			
 			// An unmatched name is dropped, so this menu stays shown.
-			plr.returnToMenuAfterGame = null;
+			playerProfile.returnToMenuAfterGame = null;
 		}
 	}
 

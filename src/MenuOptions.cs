@@ -86,12 +86,12 @@ public class MenuOptions : Menu
 		UpdateOptions();
 	}
 	
-	public void OnAudioChanged(bool muted)
+	public void OnAudioChanged(bool soundOn)
 	{
 		GameEngineSingleton<GameEngineAudio>.Instance.Click();
 		// The argument is negated, so the caller passes true to unmute, e.g. the sound-on button
 		// sends true.
-		GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio = !muted;
+		GameEngineSingleton<GameEngineAudio>.Instance.muteAllAudio = !soundOn;
 		
 		UpdateOptions();
 

@@ -46,16 +46,16 @@ public class MenuSelectSide : Menu
 			}
 		}
 		
-		int TeamCount = 0;
+		int playersOnTeam = 0;
 		foreach(var player in players)
 		{
 			if(player.IsAssignedToTeam())
 			{
-				++TeamCount;
+				++playersOnTeam;
 			}
 		}
 
-		if(TeamCount == 0)
+		if(playersOnTeam == 0)
 		{
 			GameEngineSingleton<GameEngineInput>.Instance.selectedGameObject = null;
 			return;

@@ -343,13 +343,13 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
 		GroupPhase gp = season.groupPhase;
 		if (gp.hasGroupPhase)
 		{
-			int q = season.KoTeams / gp.groups;
-			for (int h = 0; h < q; h++)
+			int qualifiersPerGroup = season.KoTeams / gp.groups;
+			for (int h = 0; h < qualifiersPerGroup; h++)
 			{
 				for (int g = 0; g < gp.groups; g += 2)
 				{
 					ko.Add(Group(season, g + h)[0]);
-					ko.Add(Group(season, g + 1 - h)[q - 1]);
+					ko.Add(Group(season, g + 1 - h)[qualifiersPerGroup - 1]);
 				}
 			}
 		}

@@ -60,11 +60,11 @@ public class scrolltest : MonoBehaviour
 	}
 	
 	
-	public void OnPageChanged(int index, Transform transform)
+	public void OnPageChanged(int index, Transform selectedPage)
 	{
 		this.pageChangeCount++;
 		
 		// Every page needs a PanelTeamNode component, or this lookup fails.
-		this.labelActivePage.text = "" + this.pageChangeCount + ": " + transform.GetComponent<PanelTeamNode>().labelTeamName.text;
+		this.labelActivePage.text = "" + this.pageChangeCount + ": " + selectedPage.GetComponent<PanelTeamNode>().labelTeamName.text;
 	}
 }
