@@ -88,7 +88,7 @@ public class MatchTests : MatchPlay
 		Assert.Equal(1, game.stat_score[1]);
 	}
 
-	// Half time comes right after the first half (issue 8); at the end the stats screen shows, and
+	// Half time comes right after the first half; at the end the stats screen shows, and
 	// back leads to the menu the mode asked for: the party overview with the match counted.
 	[Fact]
 	public void PartyMatchHasHalfTimeAndEndsWithTheStatsScreenThenThePartyMenu()

@@ -184,7 +184,7 @@ public class MenuRuleTests : Play
 		Assert.Equal(trophy == SeasonManager.Trophy.None ? 0 : 1, gold + silver + bronze);
 	}
 
-	// Reset clears the table and the bracket, so the season starts afresh (trophies stay: the season job's test).
+	// Reset clears the table and the bracket, so the season starts afresh (trophies stay, as the season test shows).
 	[Fact]
 	public void ResetClearsTheSeason()
 	{
@@ -250,7 +250,7 @@ public class MenuRuleTests : Play
 		Assert.Equal(new[] { 2, 1 }, new[] { Profile.ComputeRankingRound(p[0]), Profile.ComputeRankingRound(p[1]) });
 	}
 
-	// Issue 13: at a round's end the players who are off have no rank, so they neither win nor lose it.
+	// At a round's end the players who are off have no rank, so they neither win nor lose it.
 	[Fact]
 	public void RoundEndLeavesOutPlayersWhoAreOff()
 	{
@@ -304,7 +304,7 @@ public class MenuRuleTests : Play
 		Assert.Equal(new[] { "Close", "Closed hidden" }, menu.calls.GetRange(4, 2));
 	}
 
-	// Issue 8: after a video the season's team card still follows the season rule (this team needs 2 for seasons).
+	// After a video the season's team card still follows the season rule (this team needs 2 for seasons).
 	[Fact]
 	public void SeasonTeamCardKeepsTheSeasonVideoRule()
 	{

@@ -4,13 +4,13 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The Menu scene's jobs (JOBS.md 1-13), each driven from the start as a player would.
+// The Menu scene's jobs, each driven from the start as a player would.
 public class MenuTests : Play
 {
 	static PlayerProfile Profile { get { return GameEngineSingleton<PlayerProfile>.Instance; } }
 	static GameEngineAudio Audio { get { return GameEngineSingleton<GameEngineAudio>.Instance; } }
 
-	// 1. The main menu with music; a newer version in the data folder's patch file asks to update, Update opens the store.
+	// The main menu with music; a newer version in the data folder's patch file asks to update, Update opens the store.
 	[Fact]
 	public void StartOffersANewerVersion()
 	{
@@ -23,7 +23,7 @@ public class MenuTests : Play
 		Assert.Contains("menu: MenuMain", Do("show"));
 	}
 
-	// 2. Sound off in the main menu stops the music and swaps the icons, and stays off after a restart.
+	// Sound off in the main menu stops the music and swaps the icons, and stays off after a restart.
 	[Fact]
 	public void SoundChoiceSurvivesRestart()
 	{
@@ -39,7 +39,7 @@ public class MenuTests : Play
 		Assert.False(Audio.muteAllAudio);
 	}
 
-	// 3. Quit asks first: ABORT closes the dialog, QUIT ends the program.
+	// Quit asks first: ABORT closes the dialog, QUIT ends the program.
 	[Fact]
 	public void QuitAsksFirst()
 	{
@@ -53,7 +53,7 @@ public class MenuTests : Play
 		Assert.True(Engine.quit);
 	}
 
-	// 4. More games asks the ad SDK.
+	// More games asks the ad SDK.
 	[Fact]
 	public void MoreGamesAsksTheAdSdk()
 	{
@@ -61,7 +61,7 @@ public class MenuTests : Play
 		Assert.Contains("Adunion4Unity.MoreGame", log.ToString());
 	}
 
-	// 5. The demo: a computer-only match; back from it the main menu shows.
+	// The demo: a computer-only match; back from it the main menu shows.
 	[Fact]
 	public void DemoIsComputerOnly()
 	{
@@ -74,7 +74,7 @@ public class MenuTests : Play
 		Assert.Contains("menu: MenuMain", Do("show"));
 	}
 
-	// 6. The game mode menu opens each mode's menu, and Back returns.
+	// The game mode menu opens each mode's menu, and Back returns.
 	[Fact]
 	public void GameModesOpenTheirMenus()
 	{
@@ -90,7 +90,7 @@ public class MenuTests : Play
 		Assert.Contains("menu: MenuMain", Do("show"));
 	}
 
-	// 7. Quick game: a team a side, a video-locked team stays locked, the match, then the menu with the picks.
+	// Quick game: a team a side, a video-locked team stays locked, the match, then the menu with the picks.
 	[Fact]
 	public void QuickGamePicksTeamsAndComesBack()
 	{
@@ -114,7 +114,7 @@ public class MenuTests : Play
 		Assert.Equal("Germany", quick.rightTeamSelected.nameTeam);
 	}
 
-	// 8. Side selection: each controller picks a side and confirms; every human gets a player of their own.
+	// Side selection: each controller picks a side and confirms; every human gets a player of their own.
 	[Fact]
 	public void SideSelectionGivesEachControllerAPlayer()
 	{
@@ -137,7 +137,7 @@ public class MenuTests : Play
 		Assert.Equal(3, humans);
 	}
 
-	// 8. Game settings on a phone (no controller): Pro, 8 minutes, automatic running and the left team's third kit
+	// Game settings on a phone (no controller): Pro, 8 minutes, automatic running and the left team's third kit
 	// (shirt 1, pants and socks 2) start the match with player 1 by touch; the choices are shown again after a restart.
 	// The kit chooser: previous wraps to the fourth kit, next back, a swipe to the left takes the next.
 	[Fact]
@@ -174,7 +174,7 @@ public class MenuTests : Play
 		Assert.Equal(0, chooser.scrollIndicators.page);
 	}
 
-	// 9. Season: a cup shows its bracket; a league its table, simulated to the end (champion, gold), reset after
+	// Season: a cup shows its bracket; a league its table, simulated to the end (champion, gold), reset after
 	// asking; the EM its groups.
 	[Fact]
 	public void SeasonRunsToTheEndAndResets()
@@ -201,7 +201,7 @@ public class MenuTests : Play
 		Assert.Contains("labelTeam: GROUP 4", Do("call MenuGameModeSeason OnNextClicked", "frames 2", "show"));
 	}
 
-	// 10. Party: two players, teams configured through the quick game menu, a round simulated and ranked, the
+	// Party: two players, teams configured through the quick game menu, a round simulated and ranked, the
 	// stats reset after asking, the next round's match started.
 	[Fact]
 	public void PartyRoundIsRanked()
@@ -232,7 +232,7 @@ public class MenuTests : Play
 		Assert.Contains("Type=Quick Game Party", log.ToString());
 	}
 
-	// 10. Party names: the name field's end of editing names the player; the match's Hud shows it, a restart keeps it.
+	// Party names: the name field's end of editing names the player; the match's Hud shows it, a restart keeps it.
 	[Fact]
 	public void PartyNameShowsInTheMatchAndStays()
 	{
@@ -246,7 +246,7 @@ public class MenuTests : Play
 		Assert.Contains("inputName: Anna", Do("frames 5", "call MenuMain OnPlayClicked", "frames 2", party, "frames 2", "show"));
 	}
 
-	// 11. Skill game: the player takes each ball to the right goal and shoots; the end shows goals and time (sent to
+	// Skill game: the player takes each ball to the right goal and shoots; the end shows goals and time (sent to
 	// the leaderboard), then back. The first shot, with the stick pushed fully down, goes in by the post.
 	[Fact]
 	public void SkillGameRunsToItsEnd()
@@ -279,7 +279,7 @@ public class MenuTests : Play
 		Assert.Contains("menu: MenuGameMode", Do("show"));
 	}
 
-	// 12. Tutorial: the trainer's dialogs pause the match, OK resumes it and the next one follows.
+	// Tutorial: the trainer's dialogs pause the match, OK resumes it and the next one follows.
 	[Fact]
 	public void TutorialShowsTheTrainer()
 	{
@@ -291,7 +291,7 @@ public class MenuTests : Play
 		Assert.Contains("labelHeader: RUNNING", Do("frames 600", "show"));
 	}
 
-	// 13. Options, opened by the game modes' options button: quality (kept), restore purchases restores nothing, Back returns.
+	// Options, opened by the game modes' options button: quality (kept), restore purchases restores nothing, Back returns.
 	[Fact]
 	public void OptionsSetQualityAndRestoreNothing()
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 18: the scenery that runs by itself in the menus and around the match; job 19: the snap scroll test scene.
+// The scenery that runs by itself in the menus and around the match, and the snap scroll test scene.
 public class SceneryTests : Play
 {
 	[Fact]
@@ -80,7 +80,7 @@ public class SceneryTests : Play
 		Assert.Equal(60, Application.targetFrameRate);
 	}
 
-	// 19. Started with `--scene scrolltest`: a scroll to a page shows it in the label; FillRandom refills and shows the first.
+	// Started with `--scene scrolltest`: a scroll to a page shows it in the label; FillRandom refills and shows the first.
 	[Fact]
 	public void ScrollTestSceneShowsEachPageChange()
 	{

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 17: a season's last match ending with rank 1-3 shows MenuSeasonDone, then the stats screen.
+// A season's last match ending with rank 1-3 shows MenuSeasonDone, then the stats screen.
 public class SeasonDoneTests : Play
 {
 	// The league season started with the team offered, every round but the last simulated with the given result (1 won, 2 lost).
