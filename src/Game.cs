@@ -186,12 +186,13 @@ public class Game : Photon.MonoBehaviour
         System.GC.Collect();
     }
 
+    // Match lengths in real minutes, indexed by pp.time. The same index feeds timeStep and the
+    // analytics "Time" value, so pp.time must stay within 0..4.
+    public static readonly float[] timings = new float[] { 4f, 6f, 8f, 16f , 2f};
+
     // Use this for initialization
     void Start()
     {
-        // Match lengths in real minutes, indexed by pp.time. The same index feeds timeStep and the
-        // analytics "Time" value, so pp.time must stay within 0..4.
-        float[]             timings = new float[] { 4f, 6f, 8f, 16f , 2f};
         recorder                    = GameObject.Find("Recorder").GetComponent<Recorder>();
         joypad                      = GameObject.Find("Hud").GetComponent<Joypad>();
 

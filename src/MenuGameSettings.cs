@@ -7,9 +7,8 @@ using UnityEngine.UI;
 /// </summary>
 public class MenuGameSettings : Menu
 {
-	// Game's difficulty names and match lengths (Game.Start's timings), indexed by level and time.
+	// Game's difficulty names, indexed by level.
 	static readonly string[] levels = { "EASY", "NORMAL", "HARD", "PRO" };
-	static readonly float[] timings = { 4f, 6f, 8f, 16f, 2f };
 
 	public Text labelLevel;
 	public Text labelTime;
@@ -44,7 +43,7 @@ public class MenuGameSettings : Menu
 	{
 		PlayerProfile pp = GameEngineSingleton<PlayerProfile>.Instance;
 		labelLevel.text = levels[pp.level];
-		labelTime.text = timings[pp.time] + " MIN";
+		labelTime.text = Game.timings[pp.time] + " MIN";
 		labelAutoRun.text = pp.autoRun ? "AUTOMATIC" : "MANUAL";
 	}
 
